@@ -1,0 +1,9 @@
+public enum AppBackgroundReason
+{
+    Unknown = 0,
+    Ad,
+    RewardedAd,
+    Twitter,
+    Facebook,
+    SocialOther
+}

@@ -1,0 +1,9 @@
+public enum BoxAlignment
+{
+    None,
+    LeftOut,
+    LeftIn,
+    Center,
+    RightIn,
+    RightOut
+}

@@ -1,0 +1,15 @@
+using UnityEngine;
+
+public class EconomyTester : MonoBehaviour {
+
+	// Use this for initialization
+	void Start ()
+	{
+		Economy.LivesChangedEvent += LivesChanged;
+
+	}
+
+	private void LivesChanged( int deltaLives)
+	{
+	}
+}

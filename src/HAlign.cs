@@ -1,0 +1,6 @@
+public enum HAlign
+{
+    left    = 0,
+    center  = 1,
+    right   = 2,
+}

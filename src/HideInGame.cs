@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class HideInGame : MonoBehaviour
+{
+    void Awake () {
+        gameObject.SetActive(false);
+    }
+}

@@ -1,0 +1,6 @@
+public enum Languages 
+{
+    none = -1,
+    english = 1,
+    chinese = 2,
+}

@@ -1,0 +1,4 @@
+public enum LevelLoadStates
+{
+    undefined = 0,
+}

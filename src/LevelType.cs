@@ -1,0 +1,5 @@
+public enum LevelType
+{
+    scene = 1,
+    prefab = 2,
+}

@@ -1,0 +1,6 @@
+public enum RollingMode
+{
+    previousMode = 0,
+    floor = 1,
+    pipe = 2,
+}

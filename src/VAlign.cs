@@ -1,0 +1,6 @@
+public enum VAlign
+{
+    top = 2,
+    center = 1,
+    bottom = 0,
+}
