@@ -1,6 +1,7 @@
 public enum AppBackgroundReason
 {
     Unknown = 0,
+    FromApp = Unknown,
     Ad,
     RewardedAd,
     Twitter,

@@ -14,6 +14,10 @@ public class CustomAnalytics
 	//Determines if logs will be enabled in runtime. ** Better not to use them in non debugging versions **
 	private static bool enableLogs = false;
 
+	public const string EventCategory_Game = "Game";
+	public const string EventCategory_Menu = "Menu";
+	public const string EventCategory_Help = "Help";
+
 
 
 	#region API Key

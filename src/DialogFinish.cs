@@ -80,7 +80,7 @@ public class DialogFinish : GenericDialog
 		UserInterface.touchActive = false;
         shareScreenShotReady = false;
         UpdateDialogData();
-        UserInterface.GetInstance().ShowInGameDarken(onClick: null, darkenOpacity: 0.5f);
+        UserInterface.GetInstance().ShowInGameDarken(call: null, alpha: 0.5f);
 
         CustomAnalytics.LogUIEvent(CustomAnalytics.EventCategory_Game, "Finish");
         FireDialogEnabledEvent();
@@ -333,7 +333,7 @@ public class DialogFinish : GenericDialog
         //Show new record
 		if (showTimeNewRecord)
 		{
-			float animationDuration = UserInterface.GetInstance().displayAllLives.GetAddAnimationDuration(Economy.livesForRecord, useMainDisplay: true, onlyPositives: true);
+			float animationDuration = UserInterface.GetInstance().displayAllLives.GetAddAnimationDuration(Economy.livesForRecord, includeInitialDelay: true, includeMoveDuration: true);
 			animationSequence.AppendCallback(() => 
 			{ 
 				UserInterface.GetInstance().displayAllLives.AddAnimated(Economy.livesForRecord, recordAnimationOrigin, 60f);
@@ -416,7 +416,7 @@ public class DialogFinish : GenericDialog
             yield return null;
         }
 
-        Economy.Share(sharePlatform);
+        Economy.Share(sharePlatform, false);
     }
 
     public void OnButtonReplay()
@@ -424,7 +424,7 @@ public class DialogFinish : GenericDialog
         Audio.PlaySoundButton();
         CustomAnalytics.LogUIEvent(CustomAnalytics.EventCategory_Game, "Finish - Replay");
 
-        FadeOut(onHideComplete: true, delay: 0.05f);
+        FadeOut(withSound: true, duration: 0.05f);
         UserInterface.GetInstance().dialogsTouchCatcher.gameObject.SetActive(false);
 
         //After a finish with all points the replay uses the wildcard mode
@@ -438,7 +438,7 @@ public class DialogFinish : GenericDialog
         Audio.PlaySoundButton();
         CustomAnalytics.LogUIEvent(CustomAnalytics.EventCategory_Game, "Finish - Next");
 
-        FadeOut(onHideComplete: true, delay: 0.05f);
+        FadeOut(withSound: true, duration: 0.05f);
         UserInterface.GetInstance().dialogsTouchCatcher.gameObject.SetActive(false);
         UserInterface.GetInstance().ExitLevel(delay: 0f);
     }

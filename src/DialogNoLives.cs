@@ -26,7 +26,7 @@ public class DialogNoLives : GenericDialog
 
         Economy.LivesChangedEvent += OnLivesChanged;
         UpdateBuy();
-        UserInterface.GetInstance().ShowInGameDarken(onClick: null, darkenOpacity: 0.5f);
+        UserInterface.GetInstance().ShowInGameDarken(call: null, alpha: 0.5f);
 		CustomAnalytics.LogUIEvent(CustomAnalytics.EventCategory_Game, "Zero Lives");
 
 		FireDialogEnabledEvent();
@@ -51,7 +51,7 @@ public class DialogNoLives : GenericDialog
         {
             // Close zero lives dialog.
             UserInterface.GetInstance().FinishRespawn();
-            FadeOut(onHideComplete: true, delay: 0.05f);
+            FadeOut(withSound: true, duration: 0.05f);
         }
     }
 
@@ -109,8 +109,8 @@ public class DialogNoLives : GenericDialog
 		Audio.PlaySoundButton();
 		CustomAnalytics.LogUIEvent(CustomAnalytics.EventCategory_Game, "Zero Lives - Rewards");
 
-        UserInterface.GetInstance().ExitLevel(delay: 0f, dialogToOpen: UserInterface.GetInstance().dialogNotifications);
-		FadeOut(onHideComplete: true, delay: 0.05f);
+        UserInterface.GetInstance().ExitLevel(delay: 0f, openAfter: UserInterface.GetInstance().dialogNotifications);
+		FadeOut(withSound: true, duration: 0.05f);
 	}
 
 	public void OnImprove()
@@ -119,7 +119,7 @@ public class DialogNoLives : GenericDialog
 		CustomAnalytics.LogUIEvent(CustomAnalytics.EventCategory_Game, "Zero Lives - Free Play");
 
         UserInterface.GetInstance().ExitLevel(delay: 0f);
-		FadeOut(onHideComplete: true, delay: 0.05f);
+		FadeOut(withSound: true, duration: 0.05f);
 	}
 
 	#endregion

@@ -1148,7 +1148,7 @@ public class Economy : MonoBehaviour
 
     /// <summary>
     /// On pause it saves first and stops play-time counting, and if a level was paused by the
-    /// player (appBackgroundReason nonAuto) it logs lives spent since the last checkpoint as an
+    /// player (appBackgroundReason FromApp) it logs lives spent since the last checkpoint as an
     /// exit. On resume it runs Init again and, when the notification manager reports tampering,
     /// rebuilds the active notifications.
     /// </summary>
@@ -1164,7 +1164,7 @@ public class Economy : MonoBehaviour
             SaveInfoToPlayerPrefs();
             PausePlayTimeTimer();
 
-            if (Game.gameState == GameState.Paused && Game.currentLevelNumber != -1 && Globals.appBackgroundReason == Globals.AppBackgroundReason.nonAuto)
+            if (Game.gameState == GameState.Paused && Game.currentLevelNumber != -1 && Globals.appBackgroundReason == AppBackgroundReason.FromApp)
             {
                 FromPlayQuitFromApp(Game.currentLevelNumber);
             }

@@ -93,6 +93,7 @@ public static class EconomySettings
 	
 	//Number of points to get for each time
 	public static int maxPointsForLevel = 5;
+	public const int MAX_POINTS = 5;
 	
 	//Points needed to unlock each arena
 	public static Dictionary<int, int> arenaUnlockValues = new Dictionary<int, int>

@@ -8,6 +8,7 @@ public enum MusicModeOld
 public enum MusicMode
 {
     unknown     = 0,
+    none        = unknown,
     menu        = 1,
     game        = 2
 }

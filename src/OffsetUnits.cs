@@ -4,4 +4,5 @@ public enum OffsetUnits
 {
     ScreenUnits,
     SpriteUnits,
+    Fraction,
 }

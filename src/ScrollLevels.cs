@@ -168,7 +168,7 @@ public class ScrollLevels : MonoBehaviour {
 		int levelNum = highlightLevelNumber - 1 - (highlightArenaNumber-1) * levelsPerArena; //index in this arena 
 		RectTransform highlightRect = arenas[arenaNum].levelsTitle[levelNum].rectTransform;
 		
-		UserInterface.GetInstance().StartHighlighting(highlightRect);
+		UserInterface.GetInstance().StartHighlighting(highlightRect, 1.5f);
 	}
 
 	public void StopHighlightNextLevel() {
