@@ -189,9 +189,9 @@ public class Economy : MonoBehaviour
     string hasMadeAPurchasePPKey = "kHasMadeAPurchase";
 
     /// <summary>
-    /// Address fetched by RequestNewSettingsCoroutine on every Init.
+    /// Address fetched by RequestNewSettingsCoroutine on every Init; set on the Economy prefab.
     /// </summary>
-    string newLevelTimesURL = "https://settings.example/gyrospheretrialssettingsupdate";
+    public string newLevelTimesURL = "";
 
     #endregion
 

@@ -99,6 +99,7 @@ public class GenericDialog : MonoBehaviour {
 	
 	public void FadeTo(float targetAlpha, float duration) {
 		gameObject.SetActive(true);	
+		KillTweenAlpha();
 		tweenAlpha = DOTween.To(SetAlpha, alpha, targetAlpha, duration).SetEase(Ease.InSine).SetDelay(0.03f).OnComplete(UpdateActiveState);
 	}
 		

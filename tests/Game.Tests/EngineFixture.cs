@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -14,7 +15,7 @@ public abstract class GameTest : IDisposable
 	{
 		dataPath = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
 		Directory.CreateDirectory(dataPath);
-		Engine.Reset();
+		Reset();
 		Application.isPlaying = true;
 		Application.isEditor = false;
 		Application.persistentDataPath = dataPath;
@@ -23,13 +24,25 @@ public abstract class GameTest : IDisposable
 	// a new start of the app on the same data: the scene and every cache are dropped
 	protected void Restart()
 	{
-		Engine.Reset();
+		Reset();
 		Application.persistentDataPath = dataPath;
+	}
+
+	// Engine.Reset sends no OnDestroy, so handlers stay on the game's static events: drop them,
+	// and the app state, as a new process would have them.
+	static void Reset()
+	{
+		Engine.Reset();
+		const BindingFlags statics = BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic;
+		foreach (Type type in typeof(Game).Assembly.GetTypes())
+			foreach (EventInfo e in type.GetEvents(statics))
+				type.GetField(e.Name, statics)?.SetValue(null, null);
+		Globals.appState = AppState.unknown;
 	}
 
 	public void Dispose()
 	{
-		Engine.Reset();
+		Reset();
 		try { Directory.Delete(dataPath, true); } catch (IOException) { }
 	}
 }
