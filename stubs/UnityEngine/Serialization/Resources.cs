@@ -8,7 +8,7 @@ namespace UnityEngine
 {
     public sealed class Resources
     {
-        static readonly string[] extensions = { ".prefab", ".txt", ".json", ".xml", ".bytes", ".csv", ".png", ".jpg", ".mat", ".ttf", ".otf", ".fontsettings", ".wav", ".ogg", ".mp3", ".shader" };
+        static readonly string[] extensions = { ".prefab", ".txt", ".json", ".xml", ".bytes", ".csv", ".png", ".jpg", ".mat", ".ttf", ".otf", ".fontsettings", ".wav", ".ogg", ".mp3", ".shader", ".mesh" };
         static readonly Dictionary<string, Object> cache = new Dictionary<string, Object>(); // "path|kind" -> asset
         static string root;
 
@@ -105,6 +105,7 @@ namespace UnityEngine
             ".ttf" or ".otf" or ".fontsettings" => typeof(Font),
             ".wav" or ".ogg" or ".mp3" => typeof(AudioClip),
             ".shader" => typeof(Shader),
+            ".mesh" => typeof(Mesh),
             _ => typeof(TextAsset),
         };
 
@@ -127,6 +128,7 @@ namespace UnityEngine
                     asset = kind == typeof(TextAsset) ? new TextAsset(File.ReadAllBytes(file))
                         : kind == typeof(Sprite) ? MakeSprite((Texture2D)LoadFile(path, file, ext, typeof(Texture2D)))
                         : kind == typeof(Texture2D) ? MakeTexture(File.ReadAllBytes(file))
+                        : kind == typeof(Mesh) ? MakeMesh(File.ReadAllText(file))
                         : Make(kind);
                     asset.name = Path.GetFileName(path);
                     cache[key] = asset;
@@ -148,6 +150,7 @@ namespace UnityEngine
             {
                 asset = type == typeof(Sprite) ? MakeSprite(MakeTexture(null))
                     : type == typeof(Texture2D) || type == typeof(Texture) ? MakeTexture(null)
+                    : type == typeof(Mesh) && Enum.TryParse(Path.GetFileName(path), out PrimitiveType primitive) ? Mesh.InternalPrimitive(primitive)
                     : Make(type);
                 asset.name = Path.GetFileName(path);
                 cache[key] = asset;
@@ -156,6 +159,20 @@ namespace UnityEngine
         }
 
         static Object Make(Type type) => (Object)SerializedFields.Create(type);
+
+        // A .mesh file: JSON {"vertices": [[x,y,z]...], "normals": [...], "uv": [[u,v]...], "triangles": [i...]}.
+        static Mesh MakeMesh(string json)
+        {
+            using var doc = System.Text.Json.JsonDocument.Parse(json);
+            var root = doc.RootElement;
+            float[][] Rows(string name) => root.TryGetProperty(name, out var a) ? a.EnumerateArray().Select(r => r.EnumerateArray().Select(v => v.GetSingle()).ToArray()).ToArray() : new float[0][];
+            var mesh = new Mesh();
+            mesh.vertices = Rows("vertices").Select(r => new Vector3(r[0], r[1], r[2])).ToArray();
+            mesh.normals = Rows("normals").Select(r => new Vector3(r[0], r[1], r[2])).ToArray();
+            mesh.uv = Rows("uv").Select(r => new Vector2(r[0], r[1])).ToArray();
+            mesh.triangles = root.GetProperty("triangles").EnumerateArray().Select(v => v.GetInt32()).ToArray();
+            return mesh;
+        }
 
         // Size from a PNG header, else 1x1.
         static Texture2D MakeTexture(byte[] file)
