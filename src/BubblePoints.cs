@@ -16,6 +16,8 @@ public class BubblePoints : GenericDialog
 			return;
 		}
 
+		UpdateControls();
+
 		CustomAnalytics.LogUIEvent("Menu", "Points");
 		FireDialogEnabledEvent();
 	}

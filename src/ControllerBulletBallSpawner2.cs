@@ -35,7 +35,9 @@ public class ControllerBulletBallSpawner2 : ControllerGeneric {
         bulletBallSpawner2.intervalVariation = intervalVariation;
         bulletBallSpawner2.bulletStartLocal = spawner.transform.localPosition;
         bulletBallSpawner2.bulletEndLocal = receiver.transform.localPosition;
-        remoteControl.controller = null;
+        if (remoteControl != null) {
+            remoteControl.controller = null;
+        }
         if (Application.isPlaying) {
             GameObject.Destroy(spawner);
             GameObject.Destroy(receiver);

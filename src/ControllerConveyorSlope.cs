@@ -240,6 +240,7 @@ public class ControllerConveyorSlope : ControllerGeneric
 
         PresetsConveyorSlope presSrc = rc.gameObject.GetComponent<PresetsConveyorSlope>();
         PresetsConveyorSlope presDst = remoteControl.GetComponent<PresetsConveyorSlope>();
+        presDst.Init();
         presDst.lockHeight = presSrc.lockHeight;
         presDst.lockLenght = presSrc.lockLenght;
         presDst.angle = presSrc.angle;

@@ -33,7 +33,10 @@ public class ControllerRollingBallSpawner : ControllerGeneric
 		roll.intervalVariation = intervalVariation;
 		roll.fallDistance = fallDistance;
 		
-		remoteControl.controller = null;
+		if (remoteControl != null)
+		{
+			remoteControl.controller = null;
+		}
 		if (Application.isPlaying)
 		{
 			Destroy(ballDummy);

@@ -159,7 +159,7 @@ public class Economy : MonoBehaviour
     string playTimeInMinutesAtLastRewardedVideoPPKey = "kPlayTimeAtLastRewardedVideo";
     string totalPlayTimePPKey = "kTotalPlayTime";
     string livesRewardedPerPlayTimePPKey = "kLivesRewardedPerPlayTime";
-    string livesSpentPerPlayTimePPKey = "kLivesRewardedPerPlayTime";
+    string livesSpentPerPlayTimePPKey = "kLivesSpentPerPlayTime";
     string livesSpentPerWildcardPPKey = "kLivesSpentPerWildcard";
     /// <summary>
     /// Used directly as the single key for the whole encoded level data, not combined with a level
@@ -1149,8 +1149,8 @@ public class Economy : MonoBehaviour
     /// <summary>
     /// On pause it saves first and stops play-time counting, and if a level was paused by the
     /// player (appBackgroundReason FromApp) it logs lives spent since the last checkpoint as an
-    /// exit. On resume it runs Init again and, when the notification manager reports tampering,
-    /// rebuilds the active notifications.
+    /// exit. On resume it runs Init again, restarts play-time counting and, when the notification
+    /// manager reports tampering, rebuilds the active notifications.
     /// </summary>
     private void OnApplicationPause(bool paused)
     {
@@ -1176,6 +1176,7 @@ public class Economy : MonoBehaviour
             // Init is written to repeat: managers are only created when null and event handlers
             // are removed before being added.
             Init();
+            StartPlayTimeTimer();
 
             if (notificationsManager.CheckForCheating())
             {
@@ -1290,16 +1291,18 @@ public class Economy : MonoBehaviour
         WWW www = new WWW(newLevelTimesURL);
         yield return www;
 
-        // Errors and empty responses end the coroutine here and are only logged.
+        // Errors and empty responses end the coroutine here and are only logged; the next Init tries again.
         if (www.error != null && !string.Empty.Equals(www.error))
         {
             Debug.Log("Error getting new settings " + www.error);
+            requestRunning = false;
             yield break;
         }
 
         if (www.text == null || string.Empty.Equals(www.text) || www.text.Equals(string.Empty))
         {
             Debug.Log("No text found at adress : " + newLevelTimesURL);
+            requestRunning = false;
             yield break;
         }
 
@@ -1416,7 +1419,7 @@ public class Economy : MonoBehaviour
         wildcardsPackagesPurchased = UserPrefs.getInt(wildcardsPackagesPurchasedPPKey, 0);
         totalPlayTime = UserPrefs.getInt(totalPlayTimePPKey, 0);
         livesSpentPerPlayTime = UserPrefs.getInt(livesSpentPerPlayTimePPKey, 0);
-        livesRewardedPerPlayTime = UserPrefs.getInt(livesSpentPerPlayTimePPKey, 0);
+        livesRewardedPerPlayTime = UserPrefs.getInt(livesRewardedPerPlayTimePPKey, 0);
         _livesSpentPerWildcard = UserPrefs.getInt(livesSpentPerWildcardPPKey, 0);
         _recordAttemptsStarted = UserPrefs.getInt(recordAttemptsStartedPPKey, 0);
         _recordAttemptsAchieved = UserPrefs.getInt(recordAttemptsAchievedPPKey, 0);
@@ -1568,8 +1571,7 @@ public class Economy : MonoBehaviour
         }
         UserPrefs.setInt(livesSpentPerWildcardPPKey, _livesSpentPerWildcard);
 
-        // Only a non-empty list is written; when the list is null or empty the stored key keeps
-        // its previous value.
+        // A null or empty list is stored as an empty string, so granted arenas are not loaded again.
         if (arenasUnlockedAtLevelFinish != null && arenasUnlockedAtLevelFinish.Count > 0)
         {
             string arenasToStore = string.Empty;
@@ -1580,6 +1582,10 @@ public class Economy : MonoBehaviour
             arenasToStore = arenasToStore + arenasUnlockedAtLevelFinish[arenasUnlockedAtLevelFinish.Count - 1];
 
             UserPrefs.setString(arenasUnlockedAtLevelFinishPPKey, arenasToStore);
+        }
+        else
+        {
+            UserPrefs.setString(arenasUnlockedAtLevelFinishPPKey, string.Empty);
         }
 
         UserPrefs.setInt(recordAttemptsStartedPPKey, _recordAttemptsStarted);
@@ -2543,10 +2549,17 @@ public class Economy : MonoBehaviour
 
     public static void ResetOSNotificationBadgeIcon()
     {
+        NotificationsManager.ResetAppBadgeIcon();
     }
 
+    /// <summary>
+    /// Replaces any scheduled notification with one for the moment the daily reward is ready again.
+    /// </summary>
     public static void ScheduleOSNotificationForDailyReward()
     {
+        NotificationsManager.CancelAllLocalNotifications();
+        NotificationsManager.RegisterForLocalNotification();
+        NotificationsManager.ScheduleDailyRewardLocalNotification(DateTime.Now.AddSeconds(GetNotificationRemainingSeconds(NotificationsManager.NotificationName.DailyReward)));
     }
 
     public static void DismissNotification(NotificationsManager.NotificationName notificationName)
@@ -2882,7 +2895,7 @@ public class Economy : MonoBehaviour
     {
         get
         {
-            if (instance != null && instance.socialManager != null)
+            if (instance != null && instance.adManager != null)
             {
                 return instance.adManager.CanShowRewardedAd();
             }

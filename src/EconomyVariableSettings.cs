@@ -346,7 +346,7 @@ public class EconomyVariableSettings
 						string[] timesArr = keyArr[1].Split(',');
 						for (int j = 0; j < timesArr.Length; j++)
 						{
-							tr.Add(int.Parse(timesArr[j]));
+							tr.Add(float.Parse(timesArr[j]));
 						}
 
 						levelTimes.Add(levelNumber, tr);
@@ -621,7 +621,7 @@ public class EconomyVariableSettings
 		{
 			for (int j = 0; j < timesCountForEachLevel; j++)
 			{
-				ppKey = prefix + datePPKey + i.ToString() + "_" + j.ToString();
+				ppKey = prefix + levelTimesPPKey + i.ToString() + "_" + j.ToString();
 				UserPrefs.DeleteKey(ppKey);
 			}
 		}

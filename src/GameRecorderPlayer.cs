@@ -66,12 +66,11 @@ public class GameRecorderPlayer : MonoBehaviour {
 		{
 			// set the interpolated data from the record			
 			BallBehaviour.GetInstance().SetManualData(recordPosition[recordFrame],recordRotation[recordFrame],recordVelocity[recordFrame],recordAngularVelocity[recordFrame]);
-			recordFrame++;
 
 			// show swipes if any
 			if(haveTouches)
 			{
-				if(recordFrame+4 == recordTouchFrames[currentStepTouches])// 4 frames earlier, because the swipe line takes some time to reach the screen point
+				if(recordFrame+4 >= recordTouchFrames[currentStepTouches])// 4 frames earlier, because the swipe line takes some time to reach the screen point
 				{
 					Vector3 touchPosStart = recordTouchStarts[currentStepTouches];
 					Vector3 touchPosEnd = recordTouchEnds[currentStepTouches];
@@ -84,6 +83,7 @@ public class GameRecorderPlayer : MonoBehaviour {
 			}
 
 			// check if this is the last frame
+			recordFrame++;
 			if(recordFrame == recordPosition.Count)
 			{
 				isPlaying = false;

@@ -55,15 +55,19 @@ public class NotificationsManager {
 	}
 
 	static public void ScheduleDailyRewardLocalNotification(DateTime fireDate) {
+		PhoneServices.LocalNotifications.Schedule(fireDate, "Daily reward", "Your daily reward is ready!", 1);
 	}
 
 	static public void CancelAllLocalNotifications() {
+		PhoneServices.LocalNotifications.CancelAll();
 	}
 
 	static public void ResetAppBadgeIcon() {
+		PhoneServices.LocalNotifications.SetBadge(0);
     }
 
     static public void RegisterForLocalNotification() {
+		PhoneServices.LocalNotifications.Register();
 	}
 
 	public void LoadSettings(EconomyVariableSettings settings) {
@@ -504,6 +508,7 @@ public class NotificationsManager {
 
 		public bool IsReady() {
 			//test daily count
+			CheckForDailyLimitReset();
 			if (dailyLimit > 0) {
 				if (dailyCount >= dailyLimit) {
 					return false;

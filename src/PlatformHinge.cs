@@ -104,7 +104,7 @@ public class PlatformHinge : MonoBehaviour {
         Quaternion turn = Quaternion.AngleAxis(currentAngle, hingeAxis);
         Vector3 direction = turn * (initialRotation * Vector3.up);
         // Unit direction in which the flap moves as the angle grows
-        Vector3 tangent = (Quaternion.AngleAxis(1f, hingeAxis) * direction - direction) / (1f * Mathf.Deg2Rad);
+        Vector3 tangent = Vector3.Cross(hingeAxis, direction);
 
         // Gravity on a flap turning about one end
         float centre = (height + platformLenght) * 0.5f;

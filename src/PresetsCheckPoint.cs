@@ -34,5 +34,10 @@ public class PresetsCheckPoint : MonoBehaviour
 
 	public void SetupControllerSpawn(Object prefab)
 	{
+		GameObject spawn = (GameObject)Instantiate(prefab, transform.position, transform.rotation);
+		spawn.name = prefab.name;
+		controllerSpawn = spawn.GetComponent<ControllerCheckPointSpawn>();
+		controllerSpawn.platformRC = GetComponent<RemoteControl>();
+		controllerSpawn.SetupRemoteControl();
 	}
 }

@@ -47,9 +47,15 @@ public class PresetsPlatformMobile : MonoBehaviour
 
     public void SetupControllerStart(Object prefab)
     {
+        controllerStart = (Instantiate(prefab) as GameObject).GetComponent<ControllerPlatformMobileTarget>();
+        controllerStart.platformRC = GetComponent<RemoteControl>();
+        controllerStart.SetupRemoteControl();
     }
     public void SetupControllerFinish(Object prefab)
     {
+        controllerFinish = (Instantiate(prefab) as GameObject).GetComponent<ControllerPlatformMobileTarget>();
+        controllerFinish.platformRC = GetComponent<RemoteControl>();
+        controllerFinish.SetupRemoteControl();
     }
     public void SetPositionControllerStart(Vector3 pos)
     {

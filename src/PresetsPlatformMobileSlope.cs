@@ -150,9 +150,15 @@ public class PresetsPlatformMobileSlope : MonoBehaviour
 
     public void SetupControllerStart(Object prefab)
     {
+        controllerStart = (Instantiate(prefab) as GameObject).GetComponent<ControllerPlatformMobileSlopeTarget>();
+        controllerStart.platformRC = GetComponent<RemoteControl>();
+        controllerStart.SetupRemoteControl();
     }
     public void SetupControllerFinish(Object prefab)
     {
+        controllerFinish = (Instantiate(prefab) as GameObject).GetComponent<ControllerPlatformMobileSlopeTarget>();
+        controllerFinish.platformRC = GetComponent<RemoteControl>();
+        controllerFinish.SetupRemoteControl();
     }
     public void SetPositionControllerStart(Vector3 pos)
     {

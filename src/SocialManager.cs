@@ -83,6 +83,8 @@ public class SocialManager {
 
     public void ShareToFB(bool rewarded, string imagePath = "")
     {
+		Globals.appBackgroundReason = AppBackgroundReason.Facebook;
+		PhoneServices.ShareSheet.Share("facebook", rewarded ? fbPostMesageRewarded + " " + fullLinkRewarded : fbPostMesage + " " + fullLink, imagePath, FBComposerResult);
     }
 
     private void FBComposerResult(bool success) {
@@ -98,6 +100,8 @@ public class SocialManager {
 
     public void ShareToTwitter(bool rewarded, string imagePath = "")
     {
+		Globals.appBackgroundReason = AppBackgroundReason.Twitter;
+		PhoneServices.ShareSheet.Share("twitter", rewarded ? twitterPostMessageRewarded + " " + fullLinkRewarded : twitterPostMessage + " " + fullLink, imagePath, TwiterComposerResult);
     }
 
     private void TwiterComposerResult(bool success) {
@@ -114,6 +118,11 @@ public class SocialManager {
 
 	void ShareToOther(bool rewarded, string imagePath = "")
 	{
+		Globals.appBackgroundReason = AppBackgroundReason.SocialOther;
+		PhoneServices.ShareSheet.Share("other", rewarded ? otherPostMessageRewarded + " " + fullLinkRewarded : otherPostMessage + " " + fullLink, imagePath, delegate(bool success) {
+			Globals.appBackgroundReason = AppBackgroundReason.Unknown;
+			if (ShareResultEvent != null) ShareResultEvent.Invoke(SharePlatform.Other, success);
+		});
 	}
 
 

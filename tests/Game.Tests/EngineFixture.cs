@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using UnityEngine;
@@ -10,6 +11,13 @@ using Xunit;
 public abstract class GameTest : IDisposable
 {
 	protected readonly string dataPath;
+	// the game's default reward notifications as it starts with them; Reset puts copies back
+	static readonly List<string> notificationDefaults = new List<string>();
+	static GameTest()
+	{
+		foreach (NotificationsManager.Notification n in NotificationsManager.defaultNotifications.Values)
+			notificationDefaults.Add(n.Encode());
+	}
 
 	protected GameTest()
 	{
@@ -29,7 +37,8 @@ public abstract class GameTest : IDisposable
 	}
 
 	// Engine.Reset sends no OnDestroy, so handlers stay on the game's static events: drop them,
-	// and the app state, as a new process would have them.
+	// and the app state, as a new process would have them. The default notifications are shared
+	// objects the game changes (a completed one keeps its date): build them anew.
 	static void Reset()
 	{
 		Engine.Reset();
@@ -38,6 +47,12 @@ public abstract class GameTest : IDisposable
 			foreach (EventInfo e in type.GetEvents(statics))
 				type.GetField(e.Name, statics)?.SetValue(null, null);
 		Globals.appState = AppState.unknown;
+		foreach (string encoded in notificationDefaults)
+		{
+			var n = new NotificationsManager.Notification();
+			n.Decode(encoded);
+			NotificationsManager.defaultNotifications[n.name] = n;
+		}
 	}
 
 	public void Dispose()

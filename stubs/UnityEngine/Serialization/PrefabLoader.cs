@@ -92,8 +92,11 @@ namespace UnityEngine
             return go;
         }
 
+        // A Resources path, or a project path "Assets/.../X[.prefab]" (a prefab outside Resources, as the editor references it).
         static GameObject LoadPrefab(string path, Context ctx) =>
-            Resources.Load(path, typeof(GameObject)) as GameObject ?? throw ctx.Error("no prefab \"" + path + "\" in Resources");
+            (path.StartsWith("Assets/") ? UnityEditor.AssetDatabase.LoadAssetAtPath<GameObject>(path.EndsWith(".prefab") ? path : path + ".prefab")
+                : Resources.Load(path, typeof(GameObject)) as GameObject)
+            ?? throw ctx.Error("no prefab \"" + path + "\" in Resources");
 
         // A field (public or private) or a property, looked up from the most derived type down.
         static void SetMember(object target, string name, JsonElement value, Context ctx)

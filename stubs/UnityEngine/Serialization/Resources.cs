@@ -110,7 +110,7 @@ namespace UnityEngine
         };
 
         // The asset the file gives for the wanted type (a component type: that component of the prefab's root), or null.
-        static Object LoadFile(string path, string file, string ext, Type wanted)
+        internal static Object LoadFile(string path, string file, string ext, Type wanted)
         {
             Type kind = Kind(ext, wanted);
             bool component = typeof(Component).IsAssignableFrom(wanted);
