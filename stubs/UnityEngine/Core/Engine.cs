@@ -315,10 +315,6 @@ namespace UnityEngine
         {
             foreach (InvokeCall c in s_Invokes) if (c.target == mb && (method == null || c.method == method)) c.done = true;
         }
-        internal static bool IsInvoking(MonoBehaviour mb, string method)
-        {
-            return s_Invokes.Any(c => !c.done && c.target == mb && (method == null || c.method == method));
-        }
         static void RunInvokes()
         {
             for (int i = 0; i < s_Invokes.Count; i++)

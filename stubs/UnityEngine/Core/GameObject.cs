@@ -32,11 +32,9 @@ namespace UnityEngine
         internal static GameObject CreateInert(string name, bool rectTransform) { return new GameObject(rectTransform, name); }
 
         public Transform transform { get { return m_Transform; } }
-        public GameObject gameObject { get { return this; } }
         public int layer { get; set; }
         public string tag { get; set; } = "Untagged";
         public bool isStatic { get; set; }
-        public bool CompareTag(string tag) { return this.tag == tag; }
 
         public bool activeSelf { get { return m_ActiveSelf; } }
         public bool activeInHierarchy { get { return m_ActiveSelf && (m_Transform.m_Parent == null || m_Transform.m_Parent.m_GameObject.activeInHierarchy); } }
@@ -89,15 +87,6 @@ namespace UnityEngine
             found.AddRange(m_Components.OfType<T>());
             foreach (Transform child in m_Transform.m_Children.ToArray()) child.m_GameObject.CollectInChildren(found, includeInactive);
         }
-        public T GetComponentInParent<T>()
-        {
-            for (Transform t = m_Transform; t != null; t = t.m_Parent)
-            {
-                T c = t.m_GameObject.GetComponent<T>();
-                if (c != null && t.m_GameObject.activeInHierarchy) return c;
-            }
-            return default(T);
-        }
 
         // Active scene objects only; "a/b" is a path down the hierarchy, a leading '/' means "a" is a root.
         public static GameObject Find(string name)
@@ -135,7 +124,6 @@ namespace UnityEngine
             return go;
         }
 
-        public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
         public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
         {
             Require(SendMessageInternal(methodName, value, false), methodName, options);
@@ -145,13 +133,6 @@ namespace UnityEngine
         {
             bool found = false;
             for (Transform t = m_Transform; t != null; t = t.m_Parent) found |= t.m_GameObject.SendMessageInternal(methodName, value, false);
-            Require(found, methodName, options);
-        }
-        public void BroadcastMessage(string methodName, SendMessageOptions options) { BroadcastMessage(methodName, null, options); }
-        public void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            bool found = false;
-            foreach (Transform t in GetComponentsInChildren<Transform>()) found |= t.m_GameObject.SendMessageInternal(methodName, parameter, false);
             Require(found, methodName, options);
         }
         static void Require(bool found, string methodName, SendMessageOptions options)

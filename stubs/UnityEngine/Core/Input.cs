@@ -33,7 +33,6 @@ namespace UnityEngine
         public static Vector3 mousePosition { get; set; }
         public static int touchCount { get { return s_Touches.Count; } }
         public static Touch[] touches { get { return s_Touches.ToArray(); } }
-        public static Touch GetTouch(int index) { return s_Touches[index]; }
 
         public static bool GetMouseButton(int button) { return s_Mouse[button]; }
         public static bool GetMouseButtonDown(int button) { return s_MouseDown[button]; }
@@ -69,14 +68,6 @@ namespace UnityEngine
             Vector2 delta = i < 0 ? Vector2.zero : pos - s_Touches[i].position;
             var touch = new Touch { fingerId = fingerId, position = pos, deltaPosition = delta, phase = phase };
             if (i < 0) s_Touches.Add(touch); else s_Touches[i] = touch;
-        }
-        public static void ClearTouches() { s_Touches.Clear(); }
-
-        public static void SetMouseButton(int button, bool down)
-        {
-            if (s_Mouse[button] == down) return;
-            s_Mouse[button] = down;
-            if (down) s_MouseDown[button] = true; else s_MouseUp[button] = true;
         }
 
         public static void PressKey(KeyCode key) { if (s_Keys.Add(key)) s_KeysDown.Add(key); }

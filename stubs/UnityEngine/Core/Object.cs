@@ -17,7 +17,6 @@ namespace UnityEngine
         internal virtual string GetName() { return m_Name; }
         internal virtual void SetName(string value) { m_Name = value ?? ""; }
 
-        public int GetInstanceID() { return m_InstanceID; }
         public override int GetHashCode() { return m_InstanceID; }
         public override bool Equals(object other) { return other is Object o ? this == o : other == null && m_Destroyed; }
         public override string ToString() { return name; }
@@ -43,9 +42,7 @@ namespace UnityEngine
 
         public static void DontDestroyOnLoad(Object target) { } // one scene only: nothing is unloaded
 
-        public static T FindObjectOfType<T>() where T : Object { return FindObjectsOfType<T>().FirstOrDefault(); }
         public static T[] FindObjectsOfType<T>() where T : Object { return FindObjectsOfType(typeof(T)).Cast<T>().ToArray(); }
-        public static Object FindObjectOfType(Type type) { return FindObjectsOfType(type).FirstOrDefault(); }
 
         // Live scene objects on active GameObjects; Behaviours only when enabled.
         public static Object[] FindObjectsOfType(Type type)

@@ -41,7 +41,6 @@ namespace UnityEngine
         public static string GetString(string key, string defaultValue = "") { return Get(Data.strings, key, defaultValue); }
         public static bool HasKey(string key) { return Data.ints.ContainsKey(key) || Data.floats.ContainsKey(key) || Data.strings.ContainsKey(key); }
         public static void DeleteKey(string key) { Data.ints.Remove(key); Data.floats.Remove(key); Data.strings.Remove(key); }
-        public static void DeleteAll() { s_Store = new Store(); }
         public static void Save() { File.WriteAllText(FilePath, JsonSerializer.Serialize(Data, s_Json)); }
 
         internal static void DropCache() { s_Store = null; }

@@ -52,16 +52,6 @@ namespace UnityEngine
         }
         public Vector3 TransformDirection(Vector3 direction) { return rotation * direction; }
         public Vector3 InverseTransformDirection(Vector3 direction) { return Quaternion.Inverse(rotation) * direction; }
-        public Vector3 TransformVector(Vector3 vector)
-        {
-            Vector3 v = m_LocalRotation * Vector3.Scale(m_LocalScale, vector);
-            return m_Parent == null ? v : m_Parent.TransformVector(v);
-        }
-        public Vector3 InverseTransformVector(Vector3 vector)
-        {
-            Vector3 v = m_Parent == null ? vector : m_Parent.InverseTransformVector(vector);
-            return Divide(Quaternion.Inverse(m_LocalRotation) * v, m_LocalScale);
-        }
         static Vector3 Divide(Vector3 v, Vector3 s)
         {
             return new Vector3(s.x == 0f ? 0f : v.x / s.x, s.y == 0f ? 0f : v.y / s.y, s.z == 0f ? 0f : v.z / s.z);
@@ -75,10 +65,8 @@ namespace UnityEngine
                 return m_Parent == null ? local : m_Parent.localToWorldMatrix * local;
             }
         }
-        public Matrix4x4 worldToLocalMatrix { get { return localToWorldMatrix.inverse; } }
 
         public void Rotate(Vector3 eulers, Space relativeTo = Space.Self) { Rotate(Quaternion.Euler(eulers), relativeTo); }
-        public void Rotate(Vector3 axis, float angle, Space relativeTo = Space.Self) { Rotate(Quaternion.AngleAxis(angle, axis), relativeTo); }
         void Rotate(Quaternion q, Space relativeTo)
         {
             if (relativeTo == Space.Self) m_LocalRotation = m_LocalRotation * q;
@@ -165,26 +153,6 @@ namespace UnityEngine
         public Vector2 pivot { get { return m_Pivot; } set { m_Pivot = value; } }
         public Vector2 anchorMin { get { return m_AnchorMin; } set { m_AnchorMin = value; } }
         public Vector2 anchorMax { get { return m_AnchorMax; } set { m_AnchorMax = value; } }
-        public Vector2 offsetMin
-        {
-            get { return m_AnchoredPosition - Vector2.Scale(m_SizeDelta, m_Pivot); }
-            set
-            {
-                Vector2 d = value - offsetMin;
-                m_SizeDelta -= d;
-                m_AnchoredPosition += Vector2.Scale(d, Vector2.one - m_Pivot);
-            }
-        }
-        public Vector2 offsetMax
-        {
-            get { return m_AnchoredPosition + Vector2.Scale(m_SizeDelta, Vector2.one - m_Pivot); }
-            set
-            {
-                Vector2 d = value - offsetMax;
-                m_SizeDelta += d;
-                m_AnchoredPosition += Vector2.Scale(d, m_Pivot);
-            }
-        }
 
         Rect ParentRect { get { return m_Parent is RectTransform p ? p.rect : Rect.zero; } }
         public Rect rect

@@ -7,12 +7,8 @@ namespace UnityEngine
         internal Collider m_ThisCollider, m_OtherCollider;
         internal float m_Separation;
 
-        public Vector3 point { get { return m_Point; } }
         // Points from the other collider towards this one (as in Unity).
         public Vector3 normal { get { return m_Normal; } }
-        public Collider thisCollider { get { return m_ThisCollider; } }
-        public Collider otherCollider { get { return m_OtherCollider; } }
-        public float separation { get { return m_Separation; } }
     }
 
     public class Collision
@@ -24,11 +20,8 @@ namespace UnityEngine
 
         // The other collider, its rigidbody, and the other body's velocity minus this body's, before the contact was resolved.
         public Collider collider { get { return m_Collider; } }
-        public Rigidbody rigidbody { get { return m_Rigidbody; } }
         public Vector3 relativeVelocity { get { return m_RelativeVelocity; } }
         // As in Unity: the rigidbody's object when the other collider has one, else the collider's.
         public GameObject gameObject { get { return m_Rigidbody != null ? m_Rigidbody.gameObject : m_Collider.gameObject; } }
-        public Transform transform { get { return m_Rigidbody != null ? m_Rigidbody.transform : m_Collider.transform; } }
-        public ContactPoint[] contacts { get { return m_Contacts; } }
     }
 }

@@ -17,7 +17,6 @@ namespace UnityEngine
             }
             set { m_SharedMesh = value; }
         }
-        public bool convex { get { return m_Convex; } set { m_Convex = value; } }
 
         internal override bool HasShape { get { return sharedMesh != null; } }
 

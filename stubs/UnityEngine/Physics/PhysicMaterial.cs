@@ -8,10 +8,8 @@ namespace UnityEngine
         float m_Bounciness;
 
         public PhysicMaterial() { }
-        public PhysicMaterial(string name) { this.name = name; }
 
         public float dynamicFriction { get { return m_DynamicFriction; } set { m_DynamicFriction = value; } }
-        public float staticFriction { get { return m_StaticFriction; } set { m_StaticFriction = value; } }
         public float bounciness { get { return m_Bounciness; } set { m_Bounciness = value; } }
     }
 }

@@ -33,7 +33,6 @@ namespace UnityEngine
 
         // Setting teleports the body at once.
         public Vector3 position { get { return transform.position; } set { transform.position = value; } }
-        public Quaternion rotation { get { return transform.rotation; } set { transform.rotation = value; } }
 
         public void MovePosition(Vector3 position) { m_MovePosition = position; m_HasMovePosition = true; }
         public void MoveRotation(Quaternion rot) { m_MoveRotation = rot; m_HasMoveRotation = true; }
@@ -62,8 +61,6 @@ namespace UnityEngine
 
         // No sleeping in the stand-in.
         public void WakeUp() { }
-        public void Sleep() { }
-        public bool IsSleeping() { return false; }
 
         internal bool IsDynamic { get { return !m_IsKinematic; } }
 

@@ -12,24 +12,13 @@ namespace UnityEngine
         // For placeholders made by the Resources loader (Unity has no public constructor).
         internal AudioClip() { }
 
-        public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
-        {
-            var c = new AudioClip();
-            c.name = name; c.m_Samples = lengthSamples; c.m_Channels = channels; c.m_Frequency = frequency;
-            return c;
-        }
-
         public float length { get { return m_Frequency > 0 ? (float)m_Samples / m_Frequency : 0f; } }
-        public int samples { get { return m_Samples; } }
-        public int channels { get { return m_Channels; } }
-        public int frequency { get { return m_Frequency; } }
     }
 
     public class AudioBehaviour : Behaviour { }
 
     public sealed class AudioListener : AudioBehaviour
     {
-        public static float volume { get; set; } = 1f;
         public static bool pause { get; set; }
     }
 
@@ -58,12 +47,9 @@ namespace UnityEngine
         public float volume { get { return m_Volume; } set { m_Volume = Mathf.Clamp01(value); } }
         public float pitch { get { return m_Pitch; } set { m_Pitch = value; } }
         public bool loop { get { return m_Loop; } set { Advance(); m_Loop = value; } }
-        public bool mute { get { return m_Mute; } set { m_Mute = value; } }
-        public bool playOnAwake { get { return m_PlayOnAwake; } set { m_PlayOnAwake = value; } }
         public float spatialBlend { get { return m_SpatialBlend; } set { m_SpatialBlend = Mathf.Clamp01(value); } }
         public float spread { get { return m_Spread; } set { m_Spread = value; } }
         public AudioRolloffMode rolloffMode { get { return m_RolloffMode; } set { m_RolloffMode = value; } }
-        public float minDistance { get { return m_MinDistance; } set { m_MinDistance = value; } }
         public float maxDistance { get { return m_MaxDistance; } set { m_MaxDistance = value; } }
         public float dopplerLevel { get { return m_DopplerLevel; } set { m_DopplerLevel = value; } }
 
@@ -88,10 +74,6 @@ namespace UnityEngine
         public void Stop() { m_Playing = false; m_Paused = false; m_Position = 0f; m_OneShotEnd = float.NegativeInfinity; }
 
         public void Pause() { Advance(); if (m_Playing) m_Paused = true; }
-
-        public void UnPause() { if (m_Paused) { m_Paused = false; m_Stamp = Time.time; } }
-
-        public void PlayOneShot(AudioClip clip) { PlayOneShot(clip, 1f); }
 
         public void PlayOneShot(AudioClip clip, float volumeScale)
         {

@@ -19,17 +19,6 @@ namespace UnityEngine
         float m_Depth;
         Rect m_Rect = new Rect(0f, 0f, 1f, 1f);
 
-        // The first enabled camera tagged "MainCamera"; failing that, the first enabled camera.
-        public static Camera main
-        {
-            get
-            {
-                var all = Engine.AllComponents<Camera>();
-                foreach (var c in all) if (c.CompareTag("MainCamera")) return c;
-                return all.Count > 0 ? all[0] : null;
-            }
-        }
-
         public float fieldOfView { get { return m_FieldOfView; } set { m_FieldOfView = value; } }
         public float nearClipPlane { get { return m_NearClipPlane; } set { m_NearClipPlane = value; } }
         public float farClipPlane { get { return m_FarClipPlane; } set { m_FarClipPlane = value; } }
@@ -95,12 +84,6 @@ namespace UnityEngine
             float nx = s != 0f ? local.x / (e.x * s) : 0f, ny = s != 0f ? local.y / (e.y * s) : 0f;
             Rect r = pixelRect;
             return new Vector3(r.x + (nx + 1f) * 0.5f * r.width, r.y + (ny + 1f) * 0.5f * r.height, local.z);
-        }
-
-        // position.z is the distance in front of the camera along its view axis.
-        public Vector3 ScreenToWorldPoint(Vector3 position)
-        {
-            return transform.position + transform.rotation * ScreenToLocal(position, position.z);
         }
 
         // The ray starts on the near plane and goes through the screen point.

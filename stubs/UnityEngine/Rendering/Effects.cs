@@ -19,13 +19,6 @@ namespace UnityEngine
         bool m_PlayOnAwake = true;
         float m_StartLifetime = 5f;
 
-        public float duration { get { return m_Duration; } private set { m_Duration = value; } }
-        public bool loop { get { return m_Loop; } set { m_Loop = value; } }
-        public bool playOnAwake { get { return m_PlayOnAwake; } set { m_PlayOnAwake = value; } }
-        public float startLifetime { get { return m_StartLifetime; } set { m_StartLifetime = value; } }
-
-        public bool isPlaying { get { Refresh(); return m_State == State.Playing; } }
-
         public void Play(bool withChildren = true)
         {
             Refresh();
@@ -91,24 +84,12 @@ namespace UnityEngine
         Color m_StartColor = Color.white, m_EndColor = Color.white;
         bool m_UseWorldSpace = true;
 
-        public int positionCount
-        {
-            get { return m_Positions.Length; }
-            set { System.Array.Resize(ref m_Positions, System.Math.Max(0, value)); }
-        }
-        public bool useWorldSpace { get { return m_UseWorldSpace; } set { m_UseWorldSpace = value; } }
-        public float startWidth { get { return m_StartWidth; } set { m_StartWidth = value; } }
-        public float endWidth { get { return m_EndWidth; } set { m_EndWidth = value; } }
-        public Color startColor { get { return m_StartColor; } set { m_StartColor = value; } }
-        public Color endColor { get { return m_EndColor; } set { m_EndColor = value; } }
-
         public void SetPosition(int index, Vector3 position)
         {
             if (index < 0 || index >= m_Positions.Length) { Debug.LogError("LineRenderer.SetPosition index out of bounds!"); return; }
             var a = (Vector3[])m_Positions.Clone(); a[index] = position; m_Positions = a; // replaced, not written in place (see Renderer)
         }
 
-        public Vector3 GetPosition(int index) { return m_Positions[index]; }
         public void SetWidth(float start, float end) { m_StartWidth = start; m_EndWidth = end; }
         public void SetColors(Color start, Color end) { m_StartColor = start; m_EndColor = end; }
 

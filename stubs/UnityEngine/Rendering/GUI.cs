@@ -11,7 +11,6 @@ namespace UnityEngine
         public TextAnchor alignment { get; set; }
 
         public GUIStyle() { name = ""; }
-        public GUIStyle(GUIStyle other) { name = other.name; alignment = other.alignment; }
     }
 
     public sealed class GUISkin : Object
@@ -47,7 +46,6 @@ namespace UnityEngine
 
         public Rect pixelInset { get { return m_PixelInset; } set { m_PixelInset = value; } }
         public Color color { get { return m_Color; } set { m_Color = value; } }
-        public Texture texture { get { return m_Texture; } set { m_Texture = value; } }
     }
 
     public sealed class Gizmos
@@ -55,15 +53,11 @@ namespace UnityEngine
         public static Color color { get; set; } = Color.white;
 
         public static void DrawWireCube(Vector3 center, Vector3 size) { }
-        public static void DrawCube(Vector3 center, Vector3 size) { }
-        public static void DrawLine(Vector3 from, Vector3 to) { }
-        public static void DrawSphere(Vector3 center, float radius) { }
     }
 
     public sealed class Font : Object
     {
         public Font() { }
-        public Font(string name) { this.name = name; }
     }
 
     public sealed class RenderSettings : Object

@@ -45,12 +45,8 @@ namespace UnityEngine
             m_Scales = new Dictionary<string, Vector2>(source.m_Scales);
         }
 
-        public Shader shader { get { return m_Shader; } set { m_Shader = value; } }
-
         public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
         public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
-        public Vector2 mainTextureOffset { get { return GetTextureOffset("_MainTex"); } set { SetTextureOffset("_MainTex", value); } }
-        public Vector2 mainTextureScale { get { return GetTextureScale("_MainTex"); } set { SetTextureScale("_MainTex", value); } }
 
         // A colour never set answers the usual shader default: grey half-alpha for "_TintColor", else white.
         public Color GetColor(string name)
@@ -69,14 +65,5 @@ namespace UnityEngine
 
         public Vector2 GetTextureOffset(string name) { Vector2 v; return m_Offsets.TryGetValue(name, out v) ? v : Vector2.zero; }
         public void SetTextureOffset(string name, Vector2 value) { m_Offsets[name] = value; }
-
-        public Vector2 GetTextureScale(string name) { Vector2 v; return m_Scales.TryGetValue(name, out v) ? v : Vector2.one; }
-        public void SetTextureScale(string name, Vector2 value) { m_Scales[name] = value; }
-
-        public bool HasProperty(string name)
-        {
-            return m_Colors.ContainsKey(name) || m_Floats.ContainsKey(name) || m_Textures.ContainsKey(name)
-                || m_Offsets.ContainsKey(name) || m_Scales.ContainsKey(name);
-        }
     }
 }

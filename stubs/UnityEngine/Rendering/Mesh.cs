@@ -37,35 +37,10 @@ namespace UnityEngine
             set { m_SubMeshes = new List<int[]> { Copy(value) }; RecalculateBounds(); }
         }
 
-        public int subMeshCount
-        {
-            get { return m_SubMeshes.Count; }
-            set
-            {
-                while (m_SubMeshes.Count < value) m_SubMeshes.Add(new int[0]);
-                if (value >= 0 && m_SubMeshes.Count > value) m_SubMeshes.RemoveRange(value, m_SubMeshes.Count - value);
-            }
-        }
-
         public int[] GetTriangles(int submesh)
         {
             if (submesh < 0 || submesh >= m_SubMeshes.Count) { Debug.LogError("Failed getting triangles. Submesh index is out of bounds."); return new int[0]; }
             return Copy(m_SubMeshes[submesh]);
-        }
-
-        public void SetTriangles(int[] triangles, int submesh)
-        {
-            if (submesh < 0 || submesh >= m_SubMeshes.Count) { Debug.LogError("Failed setting triangles. Submesh index is out of bounds."); return; }
-            m_SubMeshes[submesh] = Copy(triangles);
-            RecalculateBounds();
-        }
-
-        public void Clear() { Clear(true); }
-        public void Clear(bool keepVertexLayout)
-        {
-            m_Vertices = new Vector3[0]; m_Normals = new Vector3[0]; m_Uv = new Vector2[0];
-            m_SubMeshes = new List<int[]> { new int[0] };
-            m_Bounds = new Bounds(Vector3.zero, Vector3.zero);
         }
 
         public void RecalculateBounds()
@@ -76,22 +51,6 @@ namespace UnityEngine
             m_Bounds = new Bounds((min + max) * 0.5f, max - min);
         }
 
-        // Area-weighted face normals summed per vertex index.
-        public void RecalculateNormals()
-        {
-            var n = new Vector3[m_Vertices.Length];
-            foreach (var tris in m_SubMeshes)
-                for (int i = 0; i + 2 < tris.Length; i += 3)
-                {
-                    Vector3 a = m_Vertices[tris[i]], b = m_Vertices[tris[i + 1]], c = m_Vertices[tris[i + 2]];
-                    Vector3 f = Vector3.Cross(b - a, c - a);
-                    n[tris[i]] += f; n[tris[i + 1]] += f; n[tris[i + 2]] += f;
-                }
-            for (int i = 0; i < n.Length; i++) n[i] = n[i].normalized;
-            m_Normals = n;
-        }
-
-        public void CombineMeshes(CombineInstance[] combine) { CombineMeshes(combine, true, true); }
         public void CombineMeshes(CombineInstance[] combine, bool mergeSubMeshes) { CombineMeshes(combine, mergeSubMeshes, true); }
 
         // Every instance's vertices go in, moved by its matrix (normals by the inverse transpose);

@@ -18,9 +18,7 @@ namespace UnityEngine
         int m_SortingOrder;
 
         public bool enabled { get { return m_Enabled; } set { m_Enabled = value; } }
-        public bool isVisible { get { return m_Enabled && gameObject.activeInHierarchy; } }
         public ShadowCastingMode shadowCastingMode { get { return m_ShadowCastingMode; } set { m_ShadowCastingMode = value; } }
-        public bool receiveShadows { get { return m_ReceiveShadows; } set { m_ReceiveShadows = value; } }
         public int sortingOrder { get { return m_SortingOrder; } set { m_SortingOrder = value; } }
 
         public Material sharedMaterial

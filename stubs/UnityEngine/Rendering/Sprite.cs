@@ -19,9 +19,7 @@ namespace UnityEngine
             return s;
         }
 
-        public Texture2D texture { get { return m_Texture; } }
         public Rect rect { get { return m_Rect; } }
-        public float pixelsPerUnit { get { return m_PixelsPerUnit; } }
         // In pixels from the rect's corner, as Unity reports it.
         public Vector2 pivot { get { return new Vector2(m_Pivot.x * m_Rect.width, m_Pivot.y * m_Rect.height); } }
 

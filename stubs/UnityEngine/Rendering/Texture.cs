@@ -39,8 +39,6 @@ namespace UnityEngine
             this.width = width; this.height = height; m_Format = format;
         }
 
-        public TextureFormat format { get { return m_Format; } }
-
         // Nothing is rendered, so there is nothing to read: the pixels stay white.
         public void ReadPixels(Rect source, int destX, int destY) { }
         public void Apply() { }
@@ -115,21 +113,16 @@ namespace UnityEngine
 
         public static RenderTexture active { get; set; }
 
-        public RenderTexture(int width, int height, int depth) : this(width, height, depth, RenderTextureFormat.Default) { }
-
         public RenderTexture(int width, int height, int depth, RenderTextureFormat format)
         {
             this.width = width; this.height = height; m_Depth = depth; m_Format = format;
         }
 
         public int depth { get { return m_Depth; } set { m_Depth = value; } }
-        public RenderTextureFormat format { get { return m_Format; } set { m_Format = value; } }
         public bool useMipMap { get { return m_UseMipMap; } set { m_UseMipMap = value; } }
         public int antiAliasing { get { return m_AntiAliasing; } set { m_AntiAliasing = value; } }
 
-        public bool Create() { m_Created = true; return true; }
         public void Release() { m_Created = false; }
-        public bool IsCreated() { return m_Created; }
 
         public static RenderTexture GetTemporary(int width, int height, int depthBuffer = 0, RenderTextureFormat format = RenderTextureFormat.Default)
         {

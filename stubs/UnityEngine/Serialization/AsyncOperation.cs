@@ -6,8 +6,6 @@ namespace UnityEngine
         readonly int startFrame = Time.frameCount;
 
         public bool isDone => Time.frameCount > startFrame;
-
-        public float progress => isDone ? 1f : 0f;
     }
 
     public class ResourceRequest : AsyncOperation

@@ -35,10 +35,5 @@ namespace UnityEngine
 
         public static object FromJson(string json, Type type) =>
             string.IsNullOrEmpty(json) ? null : JsonSerializer.Deserialize(json, type, compact);
-
-        public static string ToJson(object obj) => ToJson(obj, false);
-
-        public static string ToJson(object obj, bool prettyPrint) =>
-            obj == null ? "" : JsonSerializer.Serialize(obj, obj.GetType(), prettyPrint ? pretty : compact);
     }
 }

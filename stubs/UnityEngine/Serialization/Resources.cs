@@ -54,8 +54,6 @@ namespace UnityEngine
         // Every asset of that type in the folder and its subfolders, in path order (or the one file at path).
         public static T[] LoadAll<T>(string path) where T : Object => Array.ConvertAll(LoadAll(path, typeof(T)), o => (T)o);
 
-        public static Object[] LoadAll(string path) => LoadAll(path, typeof(Object));
-
         public static Object[] LoadAll(string path, Type systemTypeInstance)
         {
             path = Normalize(path);

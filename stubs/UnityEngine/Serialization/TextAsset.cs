@@ -15,7 +15,5 @@ namespace UnityEngine
 
         // UTF-8, without a byte order mark.
         public string text => new UTF8Encoding(false).GetString(data).TrimStart('\uFEFF');
-
-        public byte[] bytes => data;
     }
 }

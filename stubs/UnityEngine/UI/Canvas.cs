@@ -23,7 +23,6 @@ namespace UnityEngine
 
         public float alpha { get { return m_Alpha; } set { m_Alpha = value; } }
         public bool interactable { get { return m_Interactable; } set { m_Interactable = value; } }
-        public bool blocksRaycasts { get { return m_BlocksRaycasts; } set { m_BlocksRaycasts = value; } }
         public bool ignoreParentGroups { get { return m_IgnoreParentGroups; } set { m_IgnoreParentGroups = value; } }
     }
 

@@ -19,9 +19,6 @@ namespace UnityEngine.EventSystems
         {
             get { List<EventSystem> all = Engine.AllComponents<EventSystem>(); return all.Count > 0 ? all[0] : null; }
         }
-
-        public GameObject currentSelectedGameObject { get { return m_CurrentSelected; } }
-        public void SetSelectedGameObject(GameObject selected) { m_CurrentSelected = selected; }
     }
 
     public class BaseEventData
@@ -35,10 +32,7 @@ namespace UnityEngine.EventSystems
 
         public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
 
-        public int pointerId { get; set; }
-        public Vector2 position { get; set; }
         public Vector2 delta { get; set; }
-        public Vector2 pressPosition { get; set; }
         public InputButton button { get; set; }
     }
 
@@ -47,9 +41,6 @@ namespace UnityEngine.EventSystems
         public delegate void EventFunction<T1>(T1 handler, BaseEventData eventData);
 
         public static EventFunction<IPointerClickHandler> pointerClickHandler { get { return (h, e) => h.OnPointerClick((PointerEventData)e); } }
-        public static EventFunction<IBeginDragHandler> beginDragHandler { get { return (h, e) => h.OnBeginDrag((PointerEventData)e); } }
-        public static EventFunction<IDragHandler> dragHandler { get { return (h, e) => h.OnDrag((PointerEventData)e); } }
-        public static EventFunction<IEndDragHandler> endDragHandler { get { return (h, e) => h.OnEndDrag((PointerEventData)e); } }
 
         // Calls functor on every component of target that implements T (Behaviours only when active and
         // enabled), in component order; true when one handled it.

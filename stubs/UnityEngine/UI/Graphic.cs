@@ -46,9 +46,7 @@ namespace UnityEngine.UI
 
     public struct UIVertex
     {
-        public Vector3 position;
         public Vector3 normal;
         public Color32 color;
-        public Vector2 uv0;
     }
 }

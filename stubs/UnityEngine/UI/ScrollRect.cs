@@ -14,21 +14,10 @@ namespace UnityEngine.UI
         private bool m_Dragging;
 
         public RectTransform content { get { return m_Content; } set { m_Content = value; } }
-        public RectTransform viewport { get { return m_Viewport; } set { m_Viewport = value; } }
         public bool horizontal { get { return m_Horizontal; } set { m_Horizontal = value; } }
         public bool vertical { get { return m_Vertical; } set { m_Vertical = value; } }
-        public bool inertia { get { return m_Inertia; } set { m_Inertia = value; } }
-        public Vector2 velocity { get { return m_Velocity; } set { m_Velocity = value; } }
 
         public float horizontalNormalizedPosition { get { return GetNormalized(0); } set { SetNormalized(0, value); } }
-        public float verticalNormalizedPosition { get { return GetNormalized(1); } set { SetNormalized(1, value); } }
-        public Vector2 normalizedPosition
-        {
-            get { return new Vector2(GetNormalized(0), GetNormalized(1)); }
-            set { SetNormalized(0, value.x); SetNormalized(1, value.y); }
-        }
-
-        public void StopMovement() { m_Velocity = Vector2.zero; }
 
         public virtual void OnBeginDrag(PointerEventData eventData)
         {

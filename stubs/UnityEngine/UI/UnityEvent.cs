@@ -8,10 +8,6 @@ using System.Runtime.ExceptionServices;
 namespace UnityEngine.Events
 {
     public delegate void UnityAction();
-    public delegate void UnityAction<T0>(T0 arg0);
-    public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
-    public delegate void UnityAction<T0, T1, T2>(T0 arg0, T1 arg1, T2 arg2);
-    public delegate void UnityAction<T0, T1, T2, T3>(T0 arg0, T1 arg1, T2 arg2, T3 arg3);
 
     // One listener set in a prefab: methodName on target, with argument when hasArgument.
     [Serializable]
@@ -105,7 +101,6 @@ namespace UnityEngine.Events
         [NonSerialized] private List<UnityAction> m_Calls;
 
         public void AddListener(UnityAction call) { (m_Calls ?? (m_Calls = new List<UnityAction>())).Add(call); }
-        public void RemoveListener(UnityAction call) { if (m_Calls != null) m_Calls.Remove(call); }
         public override void RemoveAllListeners() { m_Calls = null; }
 
         public void Invoke()
@@ -113,23 +108,6 @@ namespace UnityEngine.Events
             InvokePersistent(new object[0]);
             if (m_Calls == null) return;
             foreach (UnityAction call in m_Calls.ToArray()) call();
-        }
-    }
-
-    [Serializable]
-    public abstract class UnityEvent<T0> : UnityEventBase
-    {
-        [NonSerialized] private List<UnityAction<T0>> m_Calls;
-
-        public void AddListener(UnityAction<T0> call) { (m_Calls ?? (m_Calls = new List<UnityAction<T0>>())).Add(call); }
-        public void RemoveListener(UnityAction<T0> call) { if (m_Calls != null) m_Calls.Remove(call); }
-        public override void RemoveAllListeners() { m_Calls = null; }
-
-        public void Invoke(T0 arg0)
-        {
-            InvokePersistent(new object[] { arg0 });
-            if (m_Calls == null) return;
-            foreach (UnityAction<T0> call in m_Calls.ToArray()) call(arg0);
         }
     }
 }

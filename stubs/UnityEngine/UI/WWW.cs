@@ -40,8 +40,6 @@ namespace UnityEngine
             m_Done = true;
         }
 
-        public string url { get { return m_Url; } }
-        public bool isDone { get { return m_Done; } }
         public override bool keepWaiting { get { return !m_Done; } }
         // null on success; the status ("404 Not Found") or the failure message otherwise.
         public string error { get { return m_Done ? m_Error : null; } }
