@@ -25,14 +25,15 @@ static class Program
 		"  background | foreground     the app goes to the background / comes back, then 1 frame\n" +
 		"  show [PATH]                 the active objects under PATH (default: all) with texts and buttons\n" +
 		"                              (edit mode: also local pose, mesh, colliders, scripts, inactive objects)\n" +
-		"  place NAME [X Y Z]          (editor) drag the prefab Assets/Prefabs/NAME.prefab into the scene\n" +
+		"  place NAME [X Y Z]          drag the prefab Assets/Prefabs/NAME.prefab into the scene\n" +
 		"  move PATH X Y Z             set the object's position (world)\n" +
 		"  rotate PATH X Y Z           set its rotation (euler degrees)\n" +
 		"  scale PATH X Y Z            set its local scale\n" +
 		"  set PATH TYPE.FIELD VALUE   set a field/property of its component TYPE (VALUE: number, bool, enum,\n" +
 		"                              X Y Z, an object path, Assets/... prefab, null)\n" +
 		"  call PATH TYPE.METHOD [ARGS] call a method of its component (ARGS split by ';')\n" +
-		"                              (these 6 then run 2 frames: the remote moves, then its piece follows)\n" +
+		"                              (these 6 only with --editor; each then runs 2 frames: the remote moves,\n" +
+		"                              then its piece follows)\n" +
 		"  quit                        quit the app (also at the end of input)\n" +
 		"  help                        this list";
 
@@ -83,6 +84,12 @@ static class Program
 
 	static void Run(string command, string[] words, string rest)
 	{
+		// The designer's acts (the scene view and the inspector): in play mode the player is the device.
+		if (Application.isPlaying && new[] { "place", "move", "rotate", "scale", "set", "call" }.Contains(command))
+		{
+			Console.WriteLine("error: " + command + " is a designer's act, only with --editor");
+			return;
+		}
 		switch (command)
 		{
 			case "help":
