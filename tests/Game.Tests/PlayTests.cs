@@ -53,6 +53,14 @@ public class PlayTests : GameTest
 		Assert.Equal(6, Economy.wildcards);
 		Assert.Equal(12 + level.currentPoints, Economy.totalPoints);
 		Assert.Equal(level.record, Economy.GetLevelData(1).record);
+
+		Play(); // a run to the finish: Replay starts at Level Start, though the finished ball still bobs
+		Drag(0f, 400f, 3f);
+		Drag(0f, 500f, 7f);
+		Assert.Equal(GameState.Finished, Game.gameState);
+		MenuDriver.Tap("DialogFinish/ButtonReplay");
+		Engine.RunSeconds(3f);
+		Assert.True(Vector3.Distance(start, Ball) < 0.1f);
 	}
 
 	void PlayToTheMenu()
@@ -86,6 +94,8 @@ public class PlayTests : GameTest
 		Assert.Equal((12 + points).ToString(), MenuDriver.Text("Top Bar/Points/Label"));
 		MenuDriver.Tap("DialogWildcardAwarded/ButtonOk");
 		Assert.Equal(6, Economy.wildcards);
+		Play(); // a new play after a finish starts at Level Start
+		Assert.True(Vector3.Distance(start, Ball) < 0.1f);
 	}
 
 	[Fact]

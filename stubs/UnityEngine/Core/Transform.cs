@@ -26,7 +26,12 @@ namespace UnityEngine
         public Vector3 position
         {
             get { return m_Parent == null ? localPosition : m_Parent.TransformPoint(localPosition); }
-            set { localPosition = m_Parent == null ? value : m_Parent.InverseTransformPoint(value); }
+            set
+            {
+                localPosition = m_Parent == null ? value : m_Parent.InverseTransformPoint(value);
+                Rigidbody body = GetComponent<Rigidbody>(); // a placement stands over a MovePosition of the same frame
+                if (body != null) body.m_HasMovePosition = false;
+            }
         }
         public Quaternion rotation
         {

@@ -12,7 +12,8 @@ namespace UnityEngine
         // Forces and moves gathered until the next step.
         Vector3 m_Force, m_Acceleration, m_Impulse, m_VelocityChange;
         Vector3 m_Torque, m_AngularAcceleration, m_AngularImpulse, m_AngularVelocityChange;
-        bool m_HasMovePosition, m_HasMoveRotation;
+        internal bool m_HasMovePosition; // dropped by a placement (Transform.position)
+        bool m_HasMoveRotation;
         Vector3 m_MovePosition;
         Quaternion m_MoveRotation;
 
