@@ -99,6 +99,17 @@ public class PlayTests : GameTest
 	}
 
 	[Fact]
+	public void FromTheStartTheBallRollsOverTheLinkOntoTheLevelObjectsFloor()
+	{
+		MenuDriver.Boot(dataPath);
+		Play();
+		Drag(440f, 160f, 4f); // right and forwards, off the start floor's side
+		Vector3 ball = GameObject.Find("Level.01 Objects").transform.InverseTransformPoint(Ball);
+		Assert.InRange(ball.x, -9f, 9f); // on the objects' floor, not in the gap before it
+		Assert.Equal(0.5f, ball.y, 1);
+	}
+
+	[Fact]
 	public void PauseHoldsTheClockAndRestartGoesBackToTheStart()
 	{
 		MenuDriver.Boot(dataPath);
