@@ -233,9 +233,9 @@ public class AdManager
 
     /// <summary>
     /// The common gate for every show path: network reachable, SDK initialized and an ad ready.
-    /// IsReady() without an argument asks about the default placement.
+    /// Without a placement, readiness is asked of the default placement.
     /// </summary>
-    private bool AbleToShowAd() 
+    private bool AbleToShowAd(string placementId = null) 
     {
         //If there is no internet
         if (Application.internetReachability == NetworkReachability.NotReachable) 
@@ -252,7 +252,7 @@ public class AdManager
         }
 
         //If ads are not ready
-        if (!Advertisement.IsReady()) 
+        if (!Advertisement.IsReady(placementId)) 
         {
             Debug.Log("Advertisement not ready!");
             return false;
@@ -372,7 +372,7 @@ public class AdManager
         }
 
         //Check if ads can be shown at all
-        if (!AbleToShowAd()) 
+        if (!AbleToShowAd(zoneIdRewardedAd)) 
             return false;
 
         //If ads are not initialized
@@ -383,7 +383,7 @@ public class AdManager
         }
         
         //If ads are not ready
-        if (!Advertisement.IsReady()) 
+        if (!Advertisement.IsReady(zoneIdRewardedAd)) 
         {
             Debug.Log("Advertisement not ready!");
             return false;

@@ -1138,10 +1138,12 @@ public class Economy : MonoBehaviour
     }
 
     /// <summary>
-    /// Saves state before clearing the static reference.
+    /// Saves state before clearing the static reference; a duplicate destroyed by Awake does neither.
     /// </summary>
     private void OnDestroy()
     {
+        if (instance != this)
+            return;
         SaveInfoToPlayerPrefs();
         instance = null;
     }
@@ -1295,6 +1297,7 @@ public class Economy : MonoBehaviour
         if (www.error != null && !string.Empty.Equals(www.error))
         {
             Debug.Log("Error getting new settings " + www.error);
+            www.Dispose();
             requestRunning = false;
             yield break;
         }
@@ -1302,6 +1305,7 @@ public class Economy : MonoBehaviour
         if (www.text == null || string.Empty.Equals(www.text) || www.text.Equals(string.Empty))
         {
             Debug.Log("No text found at adress : " + newLevelTimesURL);
+            www.Dispose();
             requestRunning = false;
             yield break;
         }

@@ -19,6 +19,11 @@ public class EconomyTestLabel : MonoBehaviour {
 		yield return new WaitForSeconds(5.0f);
 	}
 	
+	private void OnDestroy()
+	{
+		Economy.PurchaseFinishedEvent -= new Economy.PurchaseFinishedEventHandler( PuchaseFinished );
+	}
+	
 	private void Update()
 	{
 		UpdateHeader( 0 );

@@ -9,6 +9,11 @@ public class EconomyTester : MonoBehaviour {
 
 	}
 
+	void OnDestroy ()
+	{
+		Economy.LivesChangedEvent -= LivesChanged;
+	}
+
 	private void LivesChanged( int deltaLives)
 	{
 	}

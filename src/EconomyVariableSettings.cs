@@ -651,6 +651,9 @@ public class EconomyVariableSettings
 				ppKey = prefix + adLocationsPPKey + item.Key.ToString() + adLocationCooldownPPKey;
 				UserPrefs.DeleteKey(ppKey);
 
+				ppKey = prefix + adLocationsPPKey + item.Key.ToString() + adLocationDelayPPKey;
+				UserPrefs.DeleteKey(ppKey);
+
 				ppKey = prefix + adLocationsPPKey + item.Key.ToString() + adLocationTypePPKey;
 				UserPrefs.DeleteKey(ppKey);
 

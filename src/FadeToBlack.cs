@@ -19,6 +19,7 @@ public class FadeToBlack : MonoBehaviour{
 			parentObject = GameObject.Find("FadeToBlack");
 			if(parentObject == null){
 				parentObject = GameObject.CreatePrimitive(PrimitiveType.Quad);
+				parentObject.AddComponent<FadeToBlack>();
 			}
 			
 			instance = parentObject.GetComponent<FadeToBlack>();

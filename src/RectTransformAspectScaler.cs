@@ -15,7 +15,7 @@ public class RectTransformAspectScaler : MonoBehaviour  {
 
     void Update()
     {
-        if (doScale)
+        if (doScale && Application.isPlaying)
         {
             doScale = false;
             UpdateScaleForAspectRatio();

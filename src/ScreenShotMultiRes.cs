@@ -121,6 +121,7 @@ public class ScreenShotMultiRes : MonoBehaviour
         + ((int)resolution.x).ToString () + "x" + ((int)resolution.y).ToString () + " " + cameras[i].name;
       var bytes = renderedTexture.EncodeToPNG ();
       File.WriteAllBytes (Application.persistentDataPath + "/" + fileName + ".png", bytes);
+      Destroy (renderedTexture);
       Debug.Log ("Screenshot saved " + Application.persistentDataPath + "/" + fileName);
 
       if (cameras[i].name == "UI Camera")

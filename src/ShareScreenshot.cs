@@ -34,7 +34,8 @@ public class ShareScreenshot : MonoBehaviour {
 	}
 
 	private void OnDestroy(){
-		instance = null;
+		if (instance == this)
+			instance = null;
 	}
 
 	public static void TakeScreenshot(int levelNumber, float levelTime, bool isRecord){
@@ -112,6 +113,7 @@ public class ShareScreenshot : MonoBehaviour {
 
         File.WriteAllBytes(fullPath, tex.EncodeToPNG());
 
+        Destroy(tex);
         tex = null;
     }
 
@@ -168,6 +170,7 @@ public class ShareScreenshot : MonoBehaviour {
         yield return true;
 		File.WriteAllBytes(fullPath, tex.EncodeToPNG());
 
+		Destroy(tex);
 		tex = null;
 	}
 }

@@ -131,8 +131,12 @@ public class UserInterface : MonoBehaviour {
         Game.GameStateChangedEvent -= OnGameStateChanged;
         Economy.FinishedWatchingAdEvent -= OnAdFinished;
         Economy.FinishedWatchingRewardedAdEvent -= OnRewardedAdFinished;
+        Economy.RestorePurchasesFinishedEvent -= OnRestorePurchaseFinished;
+        Economy.PurchaseFinishedEvent -= OnPurchaseFinished;
         Economy.LivesChangedEvent -= OnLivesChanged;
         Game.CheckpointActivatedEvent -= OnCheckpointActivated;
+        ScrollRectController.ScrollArrivedEvent -= OnScrollingFinish;
+        ScrollRectController.ScrollDragEndEvent -= OnScrollingFinish;
     }
 
     void Update()
@@ -796,6 +800,7 @@ public class UserInterface : MonoBehaviour {
     {
         if (duration == 0f)
         {
+            StopFadeBlackScreen();
             Color color = blackScreen.color;
             color.a = alpha;
             blackScreen.color = color;

@@ -45,7 +45,9 @@ public class AdsTests : GameTest
 		try { MenuDriver.Tap("DialogNotifications/RewardedAd"); }
 		finally { Advertisement.nextResult = ShowResult.Finished; }
 		Assert.Equal(14, Economy.lives);
-		MenuDriver.Tap("DialogNotifications/RewardedAd");
+		Advertisement.notReady.Add(null); // only the default placement is not ready yet
+		try { MenuDriver.Tap("DialogNotifications/RewardedAd"); }
+		finally { Advertisement.notReady.Clear(); }
 		Engine.RunSeconds(3f);
 		Assert.Equal(24, Economy.lives);
 		Assert.False(GameObject.Find("DialogNotifications/RewardedAd"), "the watched offer still shows");

@@ -16,6 +16,9 @@ public class EconomyTests : GameTest
 		Game.SetGameState(GameState.ReadyToStart);
 		Game.SetGameState(GameState.Playing);
 		Assert.Equal(lives - 1, Economy.lives);
+		new GameObject("Economy").AddComponent<Economy>(); // a second one destroys itself
+		Engine.RunFrames(1);
+		Assert.Equal(lives - 1, Economy.lives);
 
 		GameTimeKeeper.GetInstance().StartTimer();
 		Engine.RunSeconds(20f);

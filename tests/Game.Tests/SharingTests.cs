@@ -13,6 +13,8 @@ public class SharingTests : GameTest
 	{
 		ShareSheet.Reset();
 		MenuDriver.Boot(dataPath);
+		Object.Instantiate(Resources.Load<GameObject>("ScreenshotUI")); // a second one destroys itself
+		Engine.RunFrames(1);
 		DialogFinish finish = UserInterface.GetInstance().dialogFinish;
 		UserInterface.GetInstance().levelDataOnLevelStart = Economy.GetLevelData(1).Copy(); // as StartLevel keeps it
 		SettingsTests.FinishLevel(1, 20f);

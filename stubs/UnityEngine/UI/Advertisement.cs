@@ -1,5 +1,6 @@
 // Stand-in of UnityEngine.Advertisements (legacy Unity Ads 2.x) for running the game without the engine: shows nothing; the host picks the result and the delay.
 using System;
+using System.Collections.Generic;
 
 namespace UnityEngine.Advertisements
 {
@@ -13,10 +14,11 @@ namespace UnityEngine.Advertisements
     public static class Advertisement
     {
         // Host settings: the result each Show reports, the frames before the callback (0 = during Show),
-        // and whether ads are ready once initialised.
+        // whether ads are ready once initialised, and the placements that are not (null: the default one).
         public static ShowResult nextResult = ShowResult.Finished;
         public static int showDelayFrames = 0;
         public static bool ready = true;
+        public static readonly HashSet<string> notReady = new HashSet<string>();
 
         public static bool isSupported { get; set; } = true;
         public static bool isInitialized { get; set; }
@@ -26,8 +28,8 @@ namespace UnityEngine.Advertisements
             if (isSupported) isInitialized = true;
         }
 
-        public static bool IsReady() { return isInitialized && ready; }
-        public static bool IsReady(string placementId) { return IsReady(); }
+        public static bool IsReady() { return IsReady(null); }
+        public static bool IsReady(string placementId) { return isInitialized && ready && !notReady.Contains(placementId); }
 
         public static void Show() { Show(null, null); }
 
