@@ -978,6 +978,7 @@ public class BallBehaviour : MonoBehaviour
 	#region LEVEL END SEQUENCE
 	
 	Tweener levelEndTween = null;
+	Sequence levelEndSequence = null;
 	void OnLevelEnd(GameObject levelEnd)
 	{
 		float windEndPositionDeltaY = 0.75f;
@@ -995,6 +996,7 @@ public class BallBehaviour : MonoBehaviour
 		endSequence.AppendInterval(ballFlyDelayToNextLevel);
 		endSequence.AppendCallback(LevelEndAnimationFinished);
 		endSequence.Play();
+		levelEndSequence = endSequence;
 		
 		bool punch = false;
 		if (punch)
@@ -1014,6 +1016,9 @@ public class BallBehaviour : MonoBehaviour
 		if (levelEndTween != null)
 			levelEndTween.Kill();
 		levelEndTween = null;
+		if (levelEndSequence != null)
+			levelEndSequence.Kill();
+		levelEndSequence = null;
 	}
 	
 	Vector3 GetRigidbodyPosition()

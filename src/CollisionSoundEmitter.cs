@@ -36,7 +36,7 @@ public class CollisionSoundEmitter : MonoBehaviour
 	//*************************************************************
 	
 	void OnCollisionEnter() {
-		if (Game.gameState != GameState.Playing)
+		if (Game.gameState != GameState.Playing || rigidbody == null)
 			return;
 		
 		if (playOnCollision) {

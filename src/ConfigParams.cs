@@ -77,11 +77,13 @@ public class ConfigParams : MonoBehaviour
 
 		if(GUI.Button( new Rect(pos.x + widthLabel, pos.y, heightButtons, heightButtons), "-")){
 			testSpeed -= step;
+			targetVar = testSpeed;
 			SaveValues();
 		}
 
 		if(GUI.Button( new Rect(pos.x + widthLabel + heightButtons + widthValue, pos.y, heightButtons, heightButtons), "+")){
 			testSpeed += step;
+			targetVar = testSpeed;
 			SaveValues();
 		}
 
@@ -104,6 +106,7 @@ public class ConfigParams : MonoBehaviour
 
 		if(GUI.Button( new Rect(pos.x, pos.y, width, height), label+ currentValue)){
 			tempBool = !tempBool;
+			targetVar = tempBool;
 			SaveValues();
 		}
 

@@ -36,8 +36,13 @@ public class ControllerCameraView : ControllerGeneric {
 		
 		trigger.cameraViewType = viewType;
 		
-		Destroy(cube.GetComponent<MeshRenderer>());
-		Destroy(cube.GetComponent<MeshFilter>());
+		if (Application.isPlaying) {
+			Destroy(cube.GetComponent<MeshRenderer>());
+			Destroy(cube.GetComponent<MeshFilter>());
+		} else {
+			DestroyImmediate(cube.GetComponent<MeshRenderer>());
+			DestroyImmediate(cube.GetComponent<MeshFilter>());
+		}
 				
 		if (Application.isPlaying) {
 			Destroy(this.gameObject);

@@ -97,7 +97,7 @@ public class ControllerPipeCorner : ControllerGeneric
 		Vector3 pipeRot = Vector3.zero;
 		
 		float latura = Mathf.Sqrt ((length - width) * (length - width) + (height - width) * (height - width));
-		float unghi = Mathf.Acos ((length - width) / latura) * Mathf.Rad2Deg;
+		float unghi = latura == 0 ? 0 : Mathf.Acos ((length - width) / latura) * Mathf.Rad2Deg;
 		float ip1 = Mathf.Sqrt (latura * latura + width * width);
 		float unghi2 = Mathf.Acos (latura / ip1) * Mathf.Rad2Deg;
 		

@@ -160,7 +160,7 @@ public class ControllerPlatformMobileSlope : ControllerGeneric
 		float lungimeCub = Mathf.Sqrt(lungimeDiagonala*lungimeDiagonala-platformMobileSlopeHeight*platformMobileSlopeHeight);//Inca o teorema a lui Pitagora
 		float unghiInaltime = Mathf.Acos(length/lungimeDiagonala)*Mathf.Rad2Deg;
 		float unghiLungime = Mathf.Acos(lungimeCub/lungimeDiagonala)*Mathf.Rad2Deg;
-		float unghiRampa = unghiInaltime+unghiLungime;
+		unghiRampa = unghiInaltime+unghiLungime;
 		
 		positionCube = new Vector3(0, height*0.5f, length*0.5f);
 		scaleCube.z = lungimeCub/unit;

@@ -277,7 +277,7 @@ public class ControllerPropeller : ControllerGeneric
 			if (normals[i].y > 0.5f)
 			{
 				uvs[i].x = 0.33f + vertices[i].x * 0.08f;
-				uvs[i].y = 0.9f + vertices[i].y * 0.08f;
+				uvs[i].y = 0.9f + vertices[i].z * 0.08f;
 				continue;
 			}
 			else if (normals[i].y == 0f)

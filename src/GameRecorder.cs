@@ -71,7 +71,7 @@ public class GameRecorder : MonoBehaviour {
 						CreateAttribute(xmlDocument, nodeTouch, "f", tempTouchStartFrame.ToString());
 						CreateAttribute(xmlDocument, nodeTouch, "posS", Utils.Vector3ToString(touchStart));
 						CreateAttribute(xmlDocument, nodeTouch, "posE", Utils.Vector3ToString(touchEnd));
-                        CreateAttribute(xmlDocument, nodeTouch, "dur", Utils.RoundFloat(duration,5).ToString("F5"));
+                        CreateAttribute(xmlDocument, nodeTouch, "dur", Utils.RoundFloat(duration,5).ToString("F5", System.Globalization.CultureInfo.InvariantCulture));
 						rootNodeTouchData.AppendChild(nodeTouch);			
 					}
 				}

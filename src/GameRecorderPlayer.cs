@@ -99,7 +99,7 @@ public class GameRecorderPlayer : MonoBehaviour {
 		if(refreshRecord)
 			RefreshRecord();
 
-		if(isAvailable)
+		if(isAvailable && recordPosition.Count > 0)
 		{
 			if(restartLevel)
 				Game.Respawn(true,0f);
@@ -187,7 +187,7 @@ public class GameRecorderPlayer : MonoBehaviour {
                         recordTouchFrames.Add(int.Parse(touchNode.Attributes["f"].Value));
                         recordTouchStarts.Add(Utils.StringToVector3(touchNode.Attributes["posS"].Value));
                         recordTouchEnds.Add(Utils.StringToVector3(touchNode.Attributes["posE"].Value));
-                        recordTouchDurations.Add(float.Parse(touchNode.Attributes["dur"].Value));
+                        recordTouchDurations.Add(float.Parse(touchNode.Attributes["dur"].Value, System.Globalization.CultureInfo.InvariantCulture));
                     }
                 }
             }

@@ -288,6 +288,11 @@ public class LevelController : MonoBehaviour
 			boxCollidersParent.isStatic = true;
 		}
 		
+		if (boxCollidersSlipperyParent != null) 
+		{
+			boxCollidersSlipperyParent.isStatic = true;
+		}
+		
 		if (capsuleCollidersParent != null) 
 		{
 			capsuleCollidersParent.isStatic = true;
@@ -1647,7 +1652,7 @@ public class LevelController : MonoBehaviour
 		{
 			MeshFilter meshFilter = gameObjects[i].GetComponent<MeshFilter>();
 			
-			combine[i].mesh = meshFilter.mesh;
+			combine[i].mesh = meshFilter.sharedMesh;
 			combine[i].subMeshIndex = subMeshIndexes[i];
 			combine[i].transform = meshFilter.transform.localToWorldMatrix;
 			
@@ -1682,13 +1687,13 @@ public class LevelController : MonoBehaviour
 		for (int i = 0; i < gameObjects.Count; i++) {
 			MeshFilter meshFilter = gameObjects [i].GetComponent<MeshFilter> (); 
 
-			if (meshFilter.mesh == null) {
+			if (meshFilter.sharedMesh == null) {
 				GameObject prefabCopy = Instantiate (gameObjects [i]) as GameObject;
 
 				prefabCopy.transform.parent = null;
 			}
 			
-			combine [i].mesh = meshFilter.mesh;
+			combine [i].mesh = meshFilter.sharedMesh;
 			combine [i].subMeshIndex = subMeshIndex;
 			combine [i].transform = meshFilter.transform.localToWorldMatrix;
 			
@@ -1788,6 +1793,7 @@ public class LevelController : MonoBehaviour
 			firstOfLine--;
 			if(firstOfLine == i){
 
+				pos = unsortedChecks[i].transform.position;
 				i++;
 				continue;
 			}
@@ -1827,7 +1833,7 @@ public class LevelController : MonoBehaviour
 							unsortedChecks[j-1] = unsortedChecks[j];
 							unsortedChecks[j] = tempCheck;
 						}
-						else
+						else if(lastPos.x == firstPos.x)
 						{
 							if(lastPos.y < firstPos.y)
 							{
@@ -1840,7 +1846,7 @@ public class LevelController : MonoBehaviour
 								unsortedChecks[j-1] = unsortedChecks[j];
 								unsortedChecks[j] = tempCheck;
 							}
-							else
+							else if(lastPos.y == firstPos.y)
 							{
 								if(lastPos.z < firstPos.z)
 								{

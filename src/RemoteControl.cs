@@ -346,7 +346,7 @@ public class RemoteControl : MonoBehaviour {
             int childrenCount = placementChildren.Count;
             while (childrenCount > 0) {
                 RemoteControl child = placementChildren[0];
-                if (child != null) {
+                if (child != null && child.placementParent == this) {
                     child.SetPlacementParent(null);
                 } else {
                     placementChildren.Remove(child);

@@ -31,8 +31,14 @@ public class ShadowCam : MonoBehaviour {
 
   void LateUpdate ()
   {
-    StartCoroutine (UpdateShadowsAtEndOfFrame ());
+    if (update)
+      StartCoroutine (UpdateShadowsAtEndOfFrame ());
     update = false;
+  }
+
+  void OnDestroy ()
+  {
+    Destroy (rt);
   }
 
   private IEnumerator UpdateShadowsAtEndOfFrame ()

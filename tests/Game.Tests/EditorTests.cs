@@ -72,6 +72,25 @@ public class EditorTests : GameTest
 		Assert.Equal(BoxAlignment.LeftOut, child.remoteControl.alignZ);
 		Assert.Equal(BoxAlignment.None, child.remoteControl.alignX);
 		Near(new Vector3(7, 1, -4 - 4 - 1 - 0.5f), child.remoteControl.transform.position);
+
+		// a copy of the parent lists the child, which stays the original's: detaching the copy lets it go
+		RemoteControl copy = Object.Instantiate(parent.gameObject).GetComponent<RemoteControl>();
+		Assert.True(System.Threading.Tasks.Task.Run(copy.DetachPlacementChildren).Wait(5000), "detaching does not end");
+		Assert.Same(parent, child.remoteControl.placementParent);
+		Assert.Empty(exceptions);
+	}
+
+	[Fact]
+	public void CheckpointsAreNumberedLineByLineEachFromTheLastOfTheLineBefore()
+	{
+		Place<ControllerLevelStart>("LevelStart", Vector3.zero);
+		RemoteControl floor = Place<ControllerFloor>("Floor", new Vector3(0, 0, 50)).remoteControl;
+		var checks = new[] { 100, 10, 120 }.Select(z => Place<ControllerCheckpointInstant>("CheckpointInstant", new Vector3(0, 0, z))).ToArray();
+		checks[1].remoteControl.SetPlacementParent(floor); // the second line: the remotes placed against another
+		checks[2].remoteControl.SetPlacementParent(floor);
+		Engine.RunFrames(2);
+		GameObject.Find("LEVEL").GetComponent<LevelController>().OrderCheckpoints();
+		Assert.Equal(new[] { 1, 3, 2 }, checks.Select(c => c.checkPointNumber));
 		Assert.Empty(exceptions);
 	}
 

@@ -68,6 +68,11 @@ public class MechanismPiecesTests : GameTest
 		Assert.Equal(2f, corner.cub.transform.localScale.x, 3);
 		AssertNear(new Vector3(0, -1.5f, -6), corner.prisma1.transform.localPosition); // bottom front end
 		AssertNear(new Vector3(0, 1.5f, 6), corner.prisma4.transform.localPosition); // top back end
+		Remote(pieces[5]).localScale = new Vector3(2, 1, 1); // as short and low as it is wide
+		Engine.RunFrames(2);
+		AssertNear(new Vector3(0, 0, 1), corner.cub.transform.localPosition);
+		Remote(pieces[5]).localScale = new Vector3(2, 3, 12);
+		Engine.RunFrames(2);
 
 		Transform level = PlayLevel();
 		Assert.Empty(exceptions);

@@ -1,4 +1,6 @@
+using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Xml;
 using UnityEngine;
@@ -7,9 +9,15 @@ using Xunit;
 // The tutorial replay in level 1: TutorialInterface (UI's "Tutorial Canvas") turns on its swipe view and record
 // panel; REC records the ball and the swipes into the data folder, PLAY plays the file back; the tutorial's
 // recording plays from Resources with its swipes drawn on the touch view.
-public class ReplayTests : GameTest
+public class ReplayTests : GameTest, IDisposable
 {
 	readonly List<string> exceptions = new List<string>();
+	readonly CultureInfo culture = CultureInfo.CurrentCulture;
+
+	// on a phone set to a language that writes decimals with a comma
+	public ReplayTests() { CultureInfo.CurrentCulture = new CultureInfo("de-DE"); }
+
+	void IDisposable.Dispose() { CultureInfo.CurrentCulture = culture; Dispose(); }
 
 	void Play(bool showControls)
 	{
