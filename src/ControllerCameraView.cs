@@ -39,14 +39,10 @@ public class ControllerCameraView : ControllerGeneric {
 		if (Application.isPlaying) {
 			Destroy(cube.GetComponent<MeshRenderer>());
 			Destroy(cube.GetComponent<MeshFilter>());
+			Destroy(this.gameObject);
 		} else {
 			DestroyImmediate(cube.GetComponent<MeshRenderer>());
 			DestroyImmediate(cube.GetComponent<MeshFilter>());
-		}
-				
-		if (Application.isPlaying) {
-			Destroy(this.gameObject);
-		} else {
 			DestroyImmediate(this.gameObject);
 		}
 	}
