@@ -138,21 +138,21 @@ public class EconomyVariableSettings
 
 		foreach (var item in levelTimesDict) {
 			int levelNumber = int.Parse(item.Key);
-			var d3 = item.Value as List<object>;
+			var timeValues = item.Value as List<object>;
 
-			var tL = new List<float>();
-			foreach (var item2 in d3)
+			var times = new List<float>();
+			foreach (var timeValue in timeValues)
 			{
-				tL.Add(float.Parse(item2.ToString()));
+				times.Add(float.Parse(timeValue.ToString()));
 			}
-			if (tL == null)
+			if (times == null)
 			{
 				if (log)
 					Debug.Log("no level times for " + levelNumber);
 				return false;
 			}
 
-			levelTimes[levelNumber] = tL;
+			levelTimes[levelNumber] = times;
 		}
 
 		if (log)
@@ -320,12 +320,12 @@ public class EconomyVariableSettings
 		{
 			for (int i = 0; i < levelsCount; i++)
 			{
-				var tr = new List<float>();
+				var times = new List<float>();
 				for (int j = 0; j < timesCountForEachLevel; j++)
 				{
-					tr.Add(EconomySettings.timesForLevel[i + 1][j]);
+					times.Add(EconomySettings.timesForLevel[i + 1][j]);
 				}
-				levelTimes.Add(i + 1, tr);
+				levelTimes.Add(i + 1, times);
 			}
 		}
 		else
@@ -342,25 +342,25 @@ public class EconomyVariableSettings
 					{
 						var levelNumber = int.Parse(keyArr[0]);
 
-						var tr = new List<float>();
+						var times = new List<float>();
 						string[] timesArr = keyArr[1].Split(',');
 						for (int j = 0; j < timesArr.Length; j++)
 						{
-							tr.Add(float.Parse(timesArr[j]));
+							times.Add(float.Parse(timesArr[j]));
 						}
 
-						levelTimes.Add(levelNumber, tr);
+						levelTimes.Add(levelNumber, times);
 					}
 				}
 
 				for (int i = levels.Length; i < Globals.levelsCount; i++)
 				{
-					var tr = new List<float>();
+					var times = new List<float>();
 					for (int j = 0; j < timesCountForEachLevel; j++)
 					{
-						tr.Add(EconomySettings.timesForLevel[i + 1][j]);
+						times.Add(EconomySettings.timesForLevel[i + 1][j]);
 					}
-					levelTimes.Add(i + 1, tr);
+					levelTimes.Add(i + 1, times);
 				}
 			}
 		}
@@ -502,11 +502,11 @@ public class EconomyVariableSettings
 			ppKey.Append((levelItem.Key - 1).ToString());
 			ppKey.Append("_");
 
-			var lt = levelItem.Value;
-			for (int i = 0; i < lt.Count; i++)
+			var times = levelItem.Value;
+			for (int i = 0; i < times.Count; i++)
 			{
 				ppKey.Append(i.ToString());
-				UserPrefs.setFloat(ppKey.ToString(), lt[i]);
+				UserPrefs.setFloat(ppKey.ToString(), times[i]);
 				ppKey.Length -= i.ToString().Length;
 			}
 			ppKey.Length = tempLength;
@@ -777,8 +777,7 @@ public class EconomyVariableSettings
 					adLocations = null;
 					return false;
 				}
-				var item_type_i = int.Parse(data[adLocationTypePPKey].ToString());
-				var item_type = (AdManager.InterstitialAdType)item_type_i;
+				var item_type = (AdManager.InterstitialAdType)int.Parse(data[adLocationTypePPKey].ToString());
 
 				// Add or overwrite ad location
 				if (!adLocations.ContainsKey(item_name))
@@ -881,7 +880,7 @@ public class EconomyVariableSettings
 					notifications = null;
 					return false;
 				}
-				List<TimeSpan> li = new List<TimeSpan>();
+				List<TimeSpan> cooldowns = new List<TimeSpan>();
 				foreach (var cooldownItem in cooldownsList)
 				{
 					TimeSpan cooldown;
@@ -892,7 +891,7 @@ public class EconomyVariableSettings
 						notifications = null;
 						return false;
 					}
-					li.Add(cooldown);
+					cooldowns.Add(cooldown);
 				}
 
 				if (!data.ContainsKey(notificationsDailyLimitJSONKey))
@@ -911,9 +910,9 @@ public class EconomyVariableSettings
 
 				// Add or overwrite notification
 				if (!notifications.ContainsKey(key_name))
-					notifications.Add(key_name, new NotificationsManager.Notification(key_name, li, dailyLimit, reward, 0, 0));
+					notifications.Add(key_name, new NotificationsManager.Notification(key_name, cooldowns, dailyLimit, reward, 0, 0));
 				else
-					notifications[key_name] = new NotificationsManager.Notification(key_name, li, dailyLimit, reward, 0, 0);
+					notifications[key_name] = new NotificationsManager.Notification(key_name, cooldowns, dailyLimit, reward, 0, 0);
 
 				parsedAnyNotifications++;
 			}
