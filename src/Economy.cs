@@ -426,8 +426,7 @@ public class Economy : MonoBehaviour
     {
         if (instance != null)
         {
-            bool val = instance.ConsumeLifeI();
-            return val;
+            return instance.ConsumeLifeI();
         }
         return true;
     }
@@ -490,8 +489,7 @@ public class Economy : MonoBehaviour
     {
         if (instance != null)
         {
-            bool val = instance.ConsumeWildcardI();
-            return val;
+            return instance.ConsumeWildcardI();
         }
         return true;
     }
@@ -1475,9 +1473,9 @@ public class Economy : MonoBehaviour
     private void LoadUserLevelData_CustomEncoding()
     {
         string fileKey = levelDataKeyPrefix;
-        string fileC = UserPrefs.getString(fileKey, string.Empty);
+        string encoded = UserPrefs.getString(fileKey, string.Empty);
 
-        bool parsedLevelData = Economy.LevelData.Decode(fileC, out userLevelData);
+        bool parsedLevelData = Economy.LevelData.Decode(encoded, out userLevelData);
         if (!parsedLevelData)
         {
             //fresh start
@@ -1528,11 +1526,11 @@ public class Economy : MonoBehaviour
     private void LoadUserTutorialLevelData()
     {
         string fileKey = tutorialLevelDataPPKey;
-        string fileC = UserPrefs.getString(fileKey, string.Empty);
+        string encoded = UserPrefs.getString(fileKey, string.Empty);
 
-        if (fileC != null && fileC != string.Empty && !fileC.Equals(string.Empty))
+        if (encoded != null && encoded != string.Empty && !encoded.Equals(string.Empty))
         {
-            Economy.TutorialLevelData.Decode(fileC, out userTutorialLevelData);
+            Economy.TutorialLevelData.Decode(encoded, out userTutorialLevelData);
         }
     }
 
@@ -1605,9 +1603,9 @@ public class Economy : MonoBehaviour
     private void SaveUserData_CustomEncoding()
     {
         string fileKey = levelDataKeyPrefix;
-        string fileC = Economy.LevelData.Encode(userLevelData);
+        string encoded = Economy.LevelData.Encode(userLevelData);
 
-        UserPrefs.setString(fileKey, fileC);
+        UserPrefs.setString(fileKey, encoded);
     }
 
     /// <summary>
@@ -2916,9 +2914,7 @@ public class Economy : MonoBehaviour
         if (isRewardedAdAvailable && instance != null && instance.adManager != null)
         {
             instance.adManager.ShowRewardedAd();
-            int currentPlayTimeInMinutes = instance.playTimeTimer.GetTotalPlayTimeInMinutes();
-
-            instance.playTimeInMinutesAtLastRewardedVideo = currentPlayTimeInMinutes;
+            instance.playTimeInMinutesAtLastRewardedVideo = instance.playTimeTimer.GetTotalPlayTimeInMinutes();
 
         }
     }
@@ -2939,8 +2935,7 @@ public class Economy : MonoBehaviour
         }
 
         int currentPlayTimeInMinutes = instance.playTimeTimer.GetTotalPlayTimeInMinutes();
-        int playTimeDifference = currentPlayTimeInMinutes - instance.playTimeInMinutesAtLastRewardedVideo;
-        return playTimeDifference;
+        return currentPlayTimeInMinutes - instance.playTimeInMinutesAtLastRewardedVideo;
     }
 
     #endregion
