@@ -153,7 +153,7 @@ public class EconomyPlayTimeTimer : MonoBehaviour {
 	
 	public int GetTotalPlayTimeInMinutes()
 	{
-		return Mathf.RoundToInt( (float)totalPlayTime / 60.0f );
+		return Mathf.RoundToInt( totalPlayTime / 60.0f );
 	}
 	
 	public string GetLastTimeTrigger()
