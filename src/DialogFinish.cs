@@ -406,7 +406,7 @@ public class DialogFinish : GenericDialog
         if (!shareScreenShotReady)
         {
             bool isRecord = false;
-            if (UserInterface.GetInstance().levelDataOnLevelStart.currentPoints == ((int)EconomySettings.MAX_POINTS) && UserInterface.GetInstance().levelDataOnLevelStart.record > Game.levelTime)
+            if (UserInterface.GetInstance().levelDataOnLevelStart.currentPoints == EconomySettings.MAX_POINTS && UserInterface.GetInstance().levelDataOnLevelStart.record > Game.levelTime)
             {
                 isRecord = true;
             }

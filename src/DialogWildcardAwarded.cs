@@ -37,7 +37,7 @@ public class DialogWildcardAwarded : GenericDialog
             this.infoLine2.text = LocalizationManager.GetLocalizedValue("game", "unlocked_arena_description_2");
         }
         this.infoLine2.font = LocalizationManager.GetLocalizedFont(this.infoLine2.font);
-        this.infoLine2.fontSize = Mathf.RoundToInt((float)this.infoLine2FontSize * LocalizationManager.GetLocalizedFontScale(this.infoLine2.font));
+        this.infoLine2.fontSize = Mathf.RoundToInt(this.infoLine2FontSize * LocalizationManager.GetLocalizedFontScale(this.infoLine2.font));
         this.textQuantity.text = num.ToString();
         Economy.AddWildcardsForArenaUnlock();
         FireDialogEnabledEvent();

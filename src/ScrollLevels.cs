@@ -322,7 +322,7 @@ public class ScrollLevels : MonoBehaviour {
 	
 	int GetArenaNumber(int levelNumber) {
 		
-		int levelArenaNumber = ((int) ((levelNumber - 1) / levelsPerArena)) + 1;
+		int levelArenaNumber = ((levelNumber - 1) / levelsPerArena) + 1;
 		return levelArenaNumber;
 	}
 
