@@ -10,7 +10,7 @@ public class DisplayGamePoints : GenericDialog {
 
 	private float[] timesForLevel;
 	private float pointStartTime;
-	private int currentPoints = 5;
+	private int currentPoints = EconomySettings.MAX_POINTS;
 
 
 	private void OnEnable() {
@@ -45,7 +45,7 @@ public class DisplayGamePoints : GenericDialog {
 
 
 	public void Reset () {
-		currentPoints = 5;
+		currentPoints = EconomySettings.MAX_POINTS;
 		pointStartTime = 0.0f;
 
 		if (Game.currentLevelNumber > 0) {

@@ -633,7 +633,7 @@ public class UserInterface : MonoBehaviour {
                 else
                 {
                     Economy.LevelData levelData = Economy.GetLevelData(levelNumber);
-                    if (levelData.currentPoints == 5)
+                    if (levelData.currentPoints == EconomySettings.MAX_POINTS)
                     {
                         dialogPlayRecord.levelNumber = levelNumber;
                         OpenModalDialog(dialogPlayRecord);
@@ -912,7 +912,7 @@ public class UserInterface : MonoBehaviour {
             displayGameTime.Reset();
             displayGamePoints.Reset();
             displayGameBestTime.Reset();
-            if (levelData.currentPoints == 5)
+            if (levelData.currentPoints == EconomySettings.MAX_POINTS)
             {
                 displayGamePoints.Hide();
                 displayGameBestTime.Show();
@@ -1213,7 +1213,7 @@ public class UserInterface : MonoBehaviour {
         {
             Economy.LevelData levelData = Economy.GetLevelData(levelNumber);
             displayGameTime.Show();
-            if (levelData.currentPoints == 5)
+            if (levelData.currentPoints == EconomySettings.MAX_POINTS)
             {
                 displayGameBestTime.Show();
                 displayGameBestTime.SetTime(levelData.record);
