@@ -302,18 +302,18 @@ public class DialogFinish : GenericDialog
 
 			for (int i = levelData.currentPoints; i < newPoints; i++)
 			{
-				Image TPoint = titlePoints[i];
-				animationSequence.AppendCallback(() => { TPoint.rectTransform.localScale = Vector3.one * 1.5f; });
+				Image titlePoint = titlePoints[i];
+				animationSequence.AppendCallback(() => { titlePoint.rectTransform.localScale = Vector3.one * 1.5f; });
 				animationSequence.Append
 				(
-					TPoint.rectTransform.DOScale(Vector3.one, pointDuration).SetRelative(false).SetEase(Ease.OutCubic)
+					titlePoint.rectTransform.DOScale(Vector3.one, pointDuration).SetRelative(false).SetEase(Ease.OutCubic)
 					.OnStart(() =>
 		            {
 						Audio.PlaySoundPoint();
 			            UserInterface.GetInstance().displayAllPoints.Add(1); 
-						TPoint.color = new Color(1f, 1f, 1f, 1f);
+						titlePoint.color = new Color(1f, 1f, 1f, 1f);
 		            })
-					.OnComplete(() => { TPoint.rectTransform.localScale = Vector3.one; })
+					.OnComplete(() => { titlePoint.rectTransform.localScale = Vector3.one; })
 				);
 				animationSequence.AppendInterval(delayAfterAnimation);
 			}

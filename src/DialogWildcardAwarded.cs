@@ -20,10 +20,10 @@ public class DialogWildcardAwarded : GenericDialog
             return;
         }
 
-        int num = Economy.GetWildcardsForArenaUnlock();
+        int quantity = Economy.GetWildcardsForArenaUnlock();
         if (LocalizationManager.GetLanguage() == Languages.english)
         {
-            if (num == 1)
+            if (quantity == 1)
             {
                 this.infoLine2.text = "free play card.";
             }
@@ -38,7 +38,7 @@ public class DialogWildcardAwarded : GenericDialog
         }
         this.infoLine2.font = LocalizationManager.GetLocalizedFont(this.infoLine2.font);
         this.infoLine2.fontSize = Mathf.RoundToInt(this.infoLine2FontSize * LocalizationManager.GetLocalizedFontScale(this.infoLine2.font));
-        this.textQuantity.text = num.ToString();
+        this.textQuantity.text = quantity.ToString();
         Economy.AddWildcardsForArenaUnlock();
         FireDialogEnabledEvent();
     }

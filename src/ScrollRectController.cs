@@ -129,11 +129,11 @@ public class ScrollRectController : MonoBehaviour, IBeginDragHandler, IEndDragHa
 
 	public bool IsItemVisible(RectTransform item){
 		//Control for Screens   -------------------
-		Vector3[] temp1 = GetCorners();                                               //RectTransform Contains our scroll view, get its world corners.
-		Vector3[] temp2 = new Vector3[4];
-		item.GetWorldCorners(temp2);											//To check if any children of them is visible or not
-		if (temp2[0].x > temp1[2].x) {return false;}
-		if (temp2[2].x < temp1[0].x) {return false;}
+		Vector3[] viewCorners = GetCorners();                                         //RectTransform Contains our scroll view, get its world corners.
+		Vector3[] itemCorners = new Vector3[4];
+		item.GetWorldCorners(itemCorners);											//To check if any children of them is visible or not
+		if (itemCorners[0].x > viewCorners[2].x) {return false;}
+		if (itemCorners[2].x < viewCorners[0].x) {return false;}
 		return true;
 	}
 
