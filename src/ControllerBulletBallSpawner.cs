@@ -74,7 +74,7 @@ public class ControllerBulletBallSpawner : ControllerGeneric {
     	Vector3 bulletStart = this.transform.position;
     	Vector3 bulletEnd = this.transform.position + this.transform.forward * bulletRange;
 
-        var bullet = (GameObject)GameObject.Instantiate(bulletBall);
+        var bullet = GameObject.Instantiate(bulletBall);
         bullet.transform.parent = this.transform;
 
         var bulletBallComponent = bullet.GetComponent<BulletBall>();

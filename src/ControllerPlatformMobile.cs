@@ -51,14 +51,14 @@ public class ControllerPlatformMobile : ControllerGeneric
 		name = "will_destroy_" + name;
 		if (Application.isPlaying)
 		{
-			Destroy((Object)start);
-			Destroy((Object)finish);
+			Destroy(start);
+			Destroy(finish);
 			Destroy(gameObject);
 		}
 		else
 		{
-			DestroyImmediate((Object)start);
-			DestroyImmediate((Object)finish);
+			DestroyImmediate(start);
+			DestroyImmediate(finish);
 			DestroyImmediate(gameObject);
 		}
 	}

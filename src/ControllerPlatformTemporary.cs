@@ -154,7 +154,7 @@ public class ControllerPlatformTemporary : ControllerGeneric
 		ControllerPlatformTemporary cpt = rc.controller.GetComponent<ControllerPlatformTemporary>();
 		fadeTime = cpt.fadeTime;
 
-		PresetsPlatformTemporary pt = remoteControl.gameObject.GetComponent<PresetsPlatformTemporary>() as PresetsPlatformTemporary;
+		PresetsPlatformTemporary pt = remoteControl.gameObject.GetComponent<PresetsPlatformTemporary>();
 		pt.fadeTime = cpt.fadeTime;
 	}
 

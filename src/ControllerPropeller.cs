@@ -155,7 +155,7 @@ public class ControllerPropeller : ControllerGeneric
 			newPropellerBlades[0] = propellerBlades[0];
 			for (int i = 1; i < bladesCount; i++)
 			{
-				newPropellerBlades[i] = Instantiate(newPropellerBlades[0]) as GameObject;
+				newPropellerBlades[i] = Instantiate(newPropellerBlades[0]);
 				newPropellerBlades[i].GetComponent<MeshFilter>().sharedMesh = mesh;
 				newPropellerBlades[i].layer = newPropellerBlades[0].layer;
 				newPropellerBlades[i].transform.SetParent(newPropellerBlades[0].transform.parent);
@@ -215,8 +215,8 @@ public class ControllerPropeller : ControllerGeneric
 		base.CopyFromRemoteControl(rc);
 		CopyParentingFromRemoteControl(rc);
 
-		PresetsPropeller pp1 = rc.gameObject.GetComponent<PresetsPropeller>() as PresetsPropeller;
-		PresetsPropeller pp2 = remoteControl.gameObject.GetComponent<PresetsPropeller>() as PresetsPropeller;
+		PresetsPropeller pp1 = rc.gameObject.GetComponent<PresetsPropeller>();
+		PresetsPropeller pp2 = remoteControl.gameObject.GetComponent<PresetsPropeller>();
 		
 		pp2.Init();
 		
