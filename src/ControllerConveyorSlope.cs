@@ -120,8 +120,8 @@ public class ControllerConveyorSlope : ControllerGeneric
         float ipotenuza = Mathf.Sqrt(length * length + (height - 2 * floorHeight) * (height - 2 * floorHeight));  // ipotenuza triunghiului
         float catetoriza = Mathf.Sqrt(ipotenuza * ipotenuza - floorHeight * floorHeight);
 
-        float sinus = Mathf.Acos(length / ipotenuza) * 57.29578f;
-        float cosinus = Mathf.Acos(catetoriza / ipotenuza) * 57.29578f;
+        float sinus = Mathf.Acos(length / ipotenuza) * Mathf.Rad2Deg;
+        float cosinus = Mathf.Acos(catetoriza / ipotenuza) * Mathf.Rad2Deg;
 
         float unghiLung = sinus + cosinus;
 
