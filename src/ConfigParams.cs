@@ -64,26 +64,26 @@ public class ConfigParams : MonoBehaviour
 	}
 
 	void FloatControls(Vector2 pos, string label, float currentValue, float step, out float targetVar) {
-		float testSpeed = currentValue;
+		float tempFloat = currentValue;
 
 		float heightButtons = 40.0f;
 		float widthLabel = 100.0f;
 		float widthValue = 60.0f;
 
-		GUIStyle sleftStyle = GUI.skin.GetStyle("Label");
-		sleftStyle.alignment = TextAnchor.LowerRight;
+		GUIStyle rightStyle = GUI.skin.GetStyle("Label");
+		rightStyle.alignment = TextAnchor.LowerRight;
 
-		GUI.Label( new Rect(pos.x, pos.y, widthLabel, heightButtons), label, sleftStyle);
+		GUI.Label( new Rect(pos.x, pos.y, widthLabel, heightButtons), label, rightStyle);
 
 		if(GUI.Button( new Rect(pos.x + widthLabel, pos.y, heightButtons, heightButtons), "-")){
-			testSpeed -= step;
-			targetVar = testSpeed;
+			tempFloat -= step;
+			targetVar = tempFloat;
 			SaveValues();
 		}
 
 		if(GUI.Button( new Rect(pos.x + widthLabel + heightButtons + widthValue, pos.y, heightButtons, heightButtons), "+")){
-			testSpeed += step;
-			targetVar = testSpeed;
+			tempFloat += step;
+			targetVar = tempFloat;
 			SaveValues();
 		}
 
@@ -92,7 +92,7 @@ public class ConfigParams : MonoBehaviour
 
 		GUI.Label( new Rect(pos.x + widthLabel + heightButtons , pos.y, widthValue, heightButtons), currentValue.ToString("f2"), midStyle);
 
-		targetVar = testSpeed;
+		targetVar = tempFloat;
 
 	}
 

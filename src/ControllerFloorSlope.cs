@@ -257,10 +257,10 @@ public class ControllerFloorSlope : ControllerGeneric
 		unghiRampa = cfs.unghiRampa;
 
 		PresetsFloorSlope pfsRC = rc.gameObject.GetComponent<PresetsFloorSlope>();
-		PresetsFloorSlope pfsROmasiR = remoteControl.GetComponent<PresetsFloorSlope>();
-		pfsROmasiR.lockHeight = pfsRC.lockHeight;
-		pfsROmasiR.lockLenght = pfsRC.lockLenght;
-		pfsROmasiR.angle = pfsRC.angle;
+		PresetsFloorSlope pfsTarget = remoteControl.GetComponent<PresetsFloorSlope>();
+		pfsTarget.lockHeight = pfsRC.lockHeight;
+		pfsTarget.lockLenght = pfsRC.lockLenght;
+		pfsTarget.angle = pfsRC.angle;
 	}
 	
 	public void SetupUVs()

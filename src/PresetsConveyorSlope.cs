@@ -107,9 +107,9 @@ public class PresetsConveyorSlope : MonoBehaviour
 	{
 		float inaltime = ControllerGeneric.floorHeight;
 		float lungime = transform.localScale.z;
-		float claddind = transform.localScale.y;
+		float sizey = transform.localScale.y;
 		
-		float h1 = Mathf.Sqrt(lungime * lungime + (claddind - 2 * inaltime) * (claddind - 2 * inaltime));
+		float h1 = Mathf.Sqrt(lungime * lungime + (sizey - 2 * inaltime) * (sizey - 2 * inaltime));
 		float h2 = Mathf.Sqrt(h1 * h1 - inaltime * inaltime);
 		
 		float unghi1 = Mathf.Acos(lungime / h1) * Mathf.Rad2Deg;
@@ -123,28 +123,28 @@ public class PresetsConveyorSlope : MonoBehaviour
     public void SeteazaUnghiPastrezaInaltimea(float unghi)
 	{
 		float h1 = ControllerGeneric.floorHeight;
-		float claddind = transform.localScale.y;
+		float sizey = transform.localScale.y;
 		float unghibaza = (180.0f - unghi) / 2;
 
 	
 		float offset1 = h1 / Mathf.Tan(unghibaza * Mathf.Deg2Rad);
-		float offset2 = (claddind - h1) / Mathf.Tan(unghi * Mathf.Deg2Rad);
+		float offset2 = (sizey - h1) / Mathf.Tan(unghi * Mathf.Deg2Rad);
 		
 		float sizez2 = offset2 + offset1;
-		transform.localScale = new Vector3(transform.localScale.x, claddind, sizez2);
+		transform.localScale = new Vector3(transform.localScale.x, sizey, sizez2);
 	}
 	
     public void SeteazaUnghiPastreazaLungimea(float unghi)
 	{
 		float h1 = ControllerGeneric.floorHeight;
-		float claddind = transform.localScale.z;
+		float sizez = transform.localScale.z;
 		float unghibaza = (180.0f - unghi) / 2;
 		
 		float offset1 = h1 / Mathf.Tan(unghibaza * Mathf.Deg2Rad);
-		float offset2 = claddind - offset1;
+		float offset2 = sizez - offset1;
 		float offset3 = offset2 * Mathf.Tan(unghi * Mathf.Deg2Rad);
 		
 		float sizey2 = offset3 + h1;
-		transform.localScale = new Vector3(transform.localScale.x, sizey2, claddind);
+		transform.localScale = new Vector3(transform.localScale.x, sizey2, sizez);
 	}
 }

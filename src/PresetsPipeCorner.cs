@@ -94,8 +94,8 @@ public class PresetsPipeCorner : MonoBehaviour
         float catC = transform.localScale.x; // disc diameter
         float hipo2 = transform.localScale.y;
 
-        float ipoo1Length = catC + (hipo2 - catC) / Mathf.Tan(unghi * Mathf.Deg2Rad);
-        transform.localScale = new Vector3(catC, hipo2, ipoo1Length);
+        float hipo1Length = catC + (hipo2 - catC) / Mathf.Tan(unghi * Mathf.Deg2Rad);
+        transform.localScale = new Vector3(catC, hipo2, hipo1Length);
     }
 
     public void SeteazaUnghiPastreazaLungimea (float unghi)
