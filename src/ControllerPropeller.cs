@@ -137,9 +137,7 @@ public class ControllerPropeller : ControllerGeneric
 		AssureParenting();
 		
 		propellerHub.transform.localPosition = Vector3.zero;
-		float oldZ = length;
-		
-		float newZ = oldZ;
+		float newZ = length;
 		
 		
 		propellerHub.transform.localScale = new Vector3(hubSize, newZ, hubSize);

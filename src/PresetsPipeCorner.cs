@@ -84,9 +84,7 @@ public class PresetsPipeCorner : MonoBehaviour
         float hipo2 = transform.localScale.y;
         float hipo3 = Mathf.Sqrt((hipo1 - catC) * (hipo1 - catC) + (hipo2 - catC) * (hipo2 - catC));
 
-        float angle = Mathf.Acos((hipo1 - catC) / hipo3) * Mathf.Rad2Deg;
-
-        return angle;
+        return Mathf.Acos((hipo1 - catC) / hipo3) * Mathf.Rad2Deg;
     }
 
     public void SeteazaUnghiPastrezaInaltimea (float unghi)
