@@ -149,15 +149,15 @@ public class LevelController : MonoBehaviour
 
     public float GetLength ()
 	{
-		GameObject go = GetStartObject ();
-		GameObject gf = GetFinishObject ();
+		GameObject startObject = GetStartObject ();
+		GameObject finishObject = GetFinishObject ();
 		
-		if (go == null || gf == null) 
+		if (startObject == null || finishObject == null) 
 		{
 			return -1;
 		}
 		
-		return Vector3.Distance (go.transform.position, gf.transform.position);
+		return Vector3.Distance (startObject.transform.position, finishObject.transform.position);
 	}
 	#endregion
 	#region OPTIMIZE stuff
@@ -1773,7 +1773,7 @@ public class LevelController : MonoBehaviour
 				if(lineNums[j] < lineNums[j-1])
 				{
 					//swap
-					temp = (int)lineNums[j-1];
+					temp = lineNums[j-1];
 					lineNums[j-1] = lineNums[j];
 					lineNums[j] = temp;
 					
@@ -1787,27 +1787,27 @@ public class LevelController : MonoBehaviour
 		//sort by distance in each line (last distance set as Level Start)
 		for(int i = 0; i < unsortedChecks.Count - 1; )
 		{
-			int firstOfLine = i + 1;
-			while(firstOfLine < unsortedChecks.Count &&  lineNums[firstOfLine] == lineNums[i]){
-				firstOfLine++;}
-			firstOfLine--;
-			if(firstOfLine == i){
+			int lastOfLine = i + 1;
+			while(lastOfLine < unsortedChecks.Count &&  lineNums[lastOfLine] == lineNums[i]){
+				lastOfLine++;}
+			lastOfLine--;
+			if(lastOfLine == i){
 
 				pos = unsortedChecks[i].transform.position;
 				i++;
 				continue;
 			}
 
-			for (int o = i; o <= firstOfLine; o++)
+			for (int o = i; o <= lastOfLine; o++)
 			{
-				for(int j = i + 1; j <= firstOfLine; j++)
+				for(int j = i + 1; j <= lastOfLine; j++)
 				{
 					float firstDist = Vector3.Distance(unsortedChecks[j-1].transform.position, pos);
 					float lastDist = Vector3.Distance(unsortedChecks[j].transform.position, pos);
 					if(lastDist < firstDist)
 					{
 						//swap
-						temp = (int)lineNums[j-1];
+						temp = lineNums[j-1];
 						lineNums[j-1] = lineNums[j];
 						lineNums[j] = temp;
 						
@@ -1825,7 +1825,7 @@ public class LevelController : MonoBehaviour
 						if(lastPos.x < firstPos.x)
 						{
 							//swap
-							temp = (int)lineNums[j-1];
+							temp = lineNums[j-1];
 							lineNums[j-1] = lineNums[j];
 							lineNums[j] = temp;
 
@@ -1838,7 +1838,7 @@ public class LevelController : MonoBehaviour
 							if(lastPos.y < firstPos.y)
 							{
 								//swap
-								temp = (int)lineNums[j-1];
+								temp = lineNums[j-1];
 								lineNums[j-1] = lineNums[j];
 								lineNums[j] = temp;
 								
@@ -1851,7 +1851,7 @@ public class LevelController : MonoBehaviour
 								if(lastPos.z < firstPos.z)
 								{
 									//swap
-									temp = (int)lineNums[j-1];
+									temp = lineNums[j-1];
 									lineNums[j-1] = lineNums[j];
 									lineNums[j] = temp;
 									
@@ -1865,8 +1865,8 @@ public class LevelController : MonoBehaviour
 				}
 			}
 
-			pos = unsortedChecks[firstOfLine].transform.position;
-			i = firstOfLine + 1;
+			pos = unsortedChecks[lastOfLine].transform.position;
+			i = lastOfLine + 1;
 			
 		}
 
