@@ -540,8 +540,7 @@ public class BallBehaviour : MonoBehaviour
 					forceG = auxGO.transform.TransformPoint(localForceG) - rigidbody.transform.position;
 					if (velocityMagnitude < 0.2f && direction.magnitude < 4 * screenTouchMultiplier)
 					{
-						float tmpVelocityMagnitude = velocityMagnitude + 0.02f;
-						forceG = forceG * 1 * tmpVelocityMagnitude ;
+						forceG = forceG * 1 * (velocityMagnitude + 0.02f) ;
 					}
 					
 					addForceG = true;
@@ -577,11 +576,9 @@ public class BallBehaviour : MonoBehaviour
 		if (Input.GetKey("up"))
 		{
 			keyboardForwardForcePower = Mathf.Lerp(keyboardForwardForcePower, keyboardForwardForcePowerMax, 0.1f);
-			float keyboardForwardForcePowerTest = keyboardForwardForcePower;
 			
 			float forwardRemoveValue = 1 - Mathf.Tan(Mathf.Clamp(velocityMagnitude,0,15*1.544f) / 15 ) / 40;
-			Vector3 tmpVector3 = heading.normalized * keyboardForwardForcePowerTest * forwardRemoveValue;
-			rigidbody.AddForce(tmpVector3);
+			rigidbody.AddForce(heading.normalized * keyboardForwardForcePower * forwardRemoveValue);
 		}
 		else
 			keyboardForwardForcePower = Mathf.Lerp(keyboardForwardForcePower, 0, 0.5f);
@@ -589,11 +586,9 @@ public class BallBehaviour : MonoBehaviour
 		if (Input.GetKey("down"))
 		{
 			keyboardBackwardForcePower = Mathf.Lerp(keyboardBackwardForcePower, keyboardBackwardForcePowerMax, 0.1f);
-			float keyboardBackwardForcePowerTest = keyboardBackwardForcePower;
 			
 			float forwardRemoveValue = 1 - Mathf.Tan(Mathf.Clamp(velocityMagnitude,0,15*1.544f) / 15 ) / 40;
-			Vector3 tmpVector3 = heading.normalized * keyboardBackwardForcePowerTest * forwardRemoveValue * -1;
-			rigidbody.AddForce(tmpVector3);
+			rigidbody.AddForce(heading.normalized * keyboardBackwardForcePower * forwardRemoveValue * -1);
 		}
 		else
 			keyboardBackwardForcePower = Mathf.Lerp(keyboardBackwardForcePower, 0, 0.5f);
@@ -783,7 +778,7 @@ public class BallBehaviour : MonoBehaviour
 		if (isGrounded)
 		{
 			//set sound mode
-			Rigidbody rigidbody = null;
+			Rigidbody floorRigidbody = null;
 			if (currentContacts.Count > 0)
 			{
 				RollingMode rollingMode = RollingMode.pipe;
@@ -792,7 +787,7 @@ public class BallBehaviour : MonoBehaviour
 					if ((cap != null) && Utils.IsInLayerMask(cap.gameObject, soundRollFloorLayers))
 					{
 						rollingMode = RollingMode.floor;
-						rigidbody = cap.gameObject.GetComponent<Rigidbody>();
+						floorRigidbody = cap.gameObject.GetComponent<Rigidbody>();
 						break;
 					}
 				}
@@ -800,9 +795,9 @@ public class BallBehaviour : MonoBehaviour
 			}
 			
 			soundRollVolume = velocity.sqrMagnitude / (20 * 20);
-			if (rigidbody != null)
+			if (floorRigidbody != null)
 			{
-				soundRollVolume = (velocity - rigidbody.velocity).sqrMagnitude / (20 * 20);
+				soundRollVolume = (velocity - floorRigidbody.velocity).sqrMagnitude / (20 * 20);
 			}
 			soundRollVolume = Mathf.Clamp(soundRollVolume, 0, 1);
 			
