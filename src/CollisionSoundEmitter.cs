@@ -63,14 +63,13 @@ public class CollisionSoundEmitter : MonoBehaviour
 			return;
 		
 		if (!rigidbody.isKinematic && playOnAngularVelocityChange && Game.gameState == GameState.Playing) {
-			float angularVelocity = (rigidbody.angularVelocity - prevAngularVelocity).magnitude;
+			float angularVelocityChange = (rigidbody.angularVelocity - prevAngularVelocity).magnitude;
 
 			// Fires when angular velocity changes by more than 0.8 radians per second in one
 			// physics step; volume still uses the linear change, so a 10 unit change gives 100 *
 			// 0.001 * pi, about 0.31.
-			if (angularVelocity > 0.8f) {
-				float velocity = (rigidbody.velocity - prevVelocity).sqrMagnitude;
-				float volume = velocity * 0.001f * Mathf.PI;
+			if (angularVelocityChange > 0.8f) {
+				float volume = (rigidbody.velocity - prevVelocity).sqrMagnitude * 0.001f * Mathf.PI;
 				volume *= soundScale;
 				Audio.PlayShotSound(sound, volume, soundSource);
 			}

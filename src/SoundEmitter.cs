@@ -72,9 +72,9 @@ public class SoundEmitter : MonoBehaviour
         {
           soundSourceRoll.Play();
         }
-        float v = Mathf.Lerp(soundSourceRoll.volume, soundRollVolume, Time.deltaTime*10f);
-        float p = Mathf.Lerp(soundSourceRoll.pitch, soundRollPitch, Time.deltaTime * 1f);
-        Audio.SetRollingSoundValues(v, p, soundSourceRoll);
+        float volume = Mathf.Lerp(soundSourceRoll.volume, soundRollVolume, Time.deltaTime*10f);
+        float pitch = Mathf.Lerp(soundSourceRoll.pitch, soundRollPitch, Time.deltaTime * 1f);
+        Audio.SetRollingSoundValues(volume, pitch, soundSourceRoll);
       }
       else if (soundSourceRoll.isPlaying)
       {
