@@ -637,16 +637,16 @@ public class Game : MonoBehaviour
 		if (level == null)
 			return null;
 
-		Transform pointingObject = level.transform.Find("Level Start");
+		Transform startTransform = level.transform.Find("Level Start");
 
-		if (pointingObject == null)
+		if (startTransform == null)
 		{
 			// Transitional
-			pointingObject = level.transform.Find("Level Start Old");
+			startTransform = level.transform.Find("Level Start Old");
 		}
 
-		if (pointingObject != null)
-			return pointingObject.gameObject;
+		if (startTransform != null)
+			return startTransform.gameObject;
 		else
 			return null;
 	}
@@ -656,10 +656,10 @@ public class Game : MonoBehaviour
 		if (level == null)
 			return null;
 
-		Transform pointingObject = level.transform.Find("Level Finish");
+		Transform finishTransform = level.transform.Find("Level Finish");
 
-		if (pointingObject != null)
-			return pointingObject.gameObject;
+		if (finishTransform != null)
+			return finishTransform.gameObject;
 		else
 			return null;
 	}

@@ -168,11 +168,11 @@ public class GameRecorderPlayer : MonoBehaviour {
 		{
 			XmlNode rootNode = xmlDoc.DocumentElement;
 
-            foreach (XmlNode tmpNode in rootNode.ChildNodes)
+            foreach (XmlNode dataNode in rootNode.ChildNodes)
             {
-                if (tmpNode.Name == "BallData")
+                if (dataNode.Name == "BallData")
                 {
-                    foreach (XmlNode ballNode in tmpNode)
+                    foreach (XmlNode ballNode in dataNode)
                     {
                         recordPosition.Add(Utils.StringToVector3(ballNode.Attributes["pos"].Value));
                         recordRotation.Add(Utils.StringToQuaternion(ballNode.Attributes["rot"].Value));
@@ -180,9 +180,9 @@ public class GameRecorderPlayer : MonoBehaviour {
                         recordAngularVelocity.Add(Utils.StringToVector3(ballNode.Attributes["avel"].Value));
                     }
                 }
-                else if (tmpNode.Name == "TouchData")
+                else if (dataNode.Name == "TouchData")
                 {
-                    foreach (XmlNode touchNode in tmpNode)
+                    foreach (XmlNode touchNode in dataNode)
                     {
                         recordTouchFrames.Add(int.Parse(touchNode.Attributes["f"].Value));
                         recordTouchStarts.Add(Utils.StringToVector3(touchNode.Attributes["posS"].Value));
