@@ -196,7 +196,7 @@ public class BumpySurface : MonoBehaviour {
 		
 		SetBumpsParent();
 
-		GameObject	g = Instantiate(bumpPrefab) as GameObject;
+		GameObject	g = Instantiate(bumpPrefab);
 		g.name = "bump";
 		g.transform.parent = bumpsParent.transform;
 		// Tips the prefab by -90 degrees on X and gives it a random yaw in 6 degree steps from 0

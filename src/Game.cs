@@ -445,7 +445,7 @@ public class Game : MonoBehaviour
 			currentLevelNumber = levelNumber;
 			currentLevelName = request.asset.name;
 
-			levelCurrent = Instantiate(request.asset as GameObject) as GameObject;
+			levelCurrent = Instantiate(request.asset as GameObject);
 			levelCurrent.name = "LEVEL " + currentLevelName;
 
 

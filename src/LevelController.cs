@@ -1688,7 +1688,7 @@ public class LevelController : MonoBehaviour
 			MeshFilter meshFilter = gameObjects [i].GetComponent<MeshFilter> (); 
 
 			if (meshFilter.sharedMesh == null) {
-				GameObject prefabCopy = Instantiate (gameObjects [i]) as GameObject;
+				GameObject prefabCopy = Instantiate (gameObjects [i]);
 
 				prefabCopy.transform.parent = null;
 			}
