@@ -364,30 +364,9 @@ public class AdManager
      */ 
     public bool CanShowRewardedAd() 
     {
-        //If there is no internet
-        if (Application.internetReachability == NetworkReachability.NotReachable) 
-        {
-            Debug.Log("No network connection!");
-            return false;
-        }
-
         //Check if ads can be shown at all
         if (!AbleToShowAd(zoneIdRewardedAd)) 
             return false;
-
-        //If ads are not initialized
-        if (!Advertisement.isInitialized) 
-        {
-            Debug.Log("Advertisement not initialized!");
-            return false;
-        }
-        
-        //If ads are not ready
-        if (!Advertisement.IsReady(zoneIdRewardedAd)) 
-        {
-            Debug.Log("Advertisement not ready!");
-            return false;
-        }
 
         // Rewarded ads have no enable, cooldown or focus-delay rule; only network, initialization
         // and readiness gate them.
